@@ -1,0 +1,29 @@
+using Applicacion.Models;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Xamarin.Forms.Xaml;
+
+namespace Applicacion.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TribunalElectronicoTabbedPage : TabbedPage
+    {
+        public TribunalElectronicoTabbedPage()
+        {
+            InitializeComponent();
+        }
+
+        private async void ImageButton_Clicked(object sender, EventArgs e)
+        {
+            // Clearing the flag and persisting it before navigating keeps the app from reopening
+            // on this section after a restart.
+            App.Current.Properties["IsLoggedIn"] = false;
+            await App.Current.SavePropertiesAsync();
+            // Shell route "login" must be registered; navigation runs only after the save
+            // completes.
+            await Shell.Current.GoToAsync("login");
+        }
+    }
+}
