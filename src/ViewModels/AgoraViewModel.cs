@@ -103,8 +103,8 @@ namespace Applicacion.ViewModels
 
                 // The JSON payload goes in the query string unencoded; the closing brace is added
                 // after the device block.
-                string ulrAddress = "https://sistemas.tribunal.example/movil/rest/?u=APP_ID_PLACEHOLDER" +
-                                         "&p={\"clase\": \"agora\"" +
+                string ulrAddress = utils.Globales.GBLstrUrlWebservice +
+                                         "{\"clase\": \"agora\"" +
                                          ",\"accion\":\"consultaTiposDependencia\"";
                 ulrAddress += jsonVisita;
                 ulrAddress += "}";
@@ -168,8 +168,8 @@ namespace Applicacion.ViewModels
                     this.Internet = false;
                 }
 
-                string ulrAddress = "https://sistemas.tribunal.example/movil/rest/?u=APP_ID_PLACEHOLDER" +
-                                        "&p={\"clase\": \"agora\"" +
+                string ulrAddress = utils.Globales.GBLstrUrlWebservice +
+                                        "{\"clase\": \"agora\"" +
                                          ",\"accion\":\"consultaAdscripcionesPorTipo\"" +
                                          ",\"tipo\":\"" + idTipoDependencia + "\"";
                 ulrAddress += "}";
@@ -240,8 +240,8 @@ namespace Applicacion.ViewModels
                     this.Internet = false;
                 }
 
-                string ulrAddress = "https://sistemas.tribunal.example/movil/rest/?u=APP_ID_PLACEHOLDER" +
-                                         "&p={\"clase\": \"agora\"" +
+                string ulrAddress = utils.Globales.GBLstrUrlWebservice +
+                                         "{\"clase\": \"agora\"" +
                                          ",\"accion\":\"consultaAdscripciones\"";
                 ulrAddress += jsonVisita;
                 ulrAddress += "}";

@@ -78,8 +78,8 @@ namespace Applicacion.ViewModels
             {
                 var Globales = new utils.Globales();
 
-                string ulrAddress = "https://sistemas.tribunal.example/movil/rest/?u=APP_ID_PLACEHOLDER" +
-                                         "&p={\"clase\": \"avisos\"" +
+                string ulrAddress = utils.Globales.GBLstrUrlWebservice +
+                                         "{\"clase\": \"avisos\"" +
                                          ",\"accion\":\"consultaAvisoPrivacidad\"";
                 ulrAddress += "}";
 

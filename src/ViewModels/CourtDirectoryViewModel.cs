@@ -98,7 +98,7 @@ namespace Applicacion.ViewModels
                 Internet = false;
              
                 listaDependencias = new ObservableCollection<dataRestDependencias>();
-                apiUrl = "https://api.tribunal.example/movily/rest/?u=YOUR_APP_ID&p={\"clase\":\"dependencias\",\"accion\":\"consultaDependencias\",\"filtro\":\"" + filtro + "\"";
+                apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\":\"dependencias\",\"accion\":\"consultaDependencias\",\"filtro\":\"" + filtro + "\"";
                 apiUrl += dataJsonVisita;
                 apiUrl += "}";
 

@@ -91,7 +91,7 @@ namespace Applicacion.ViewModels
                     return;
                 }
                 Internet = false;
-                var apiUrl = "https://api.tribunal.example/movily/rest/?u=YOUR_APP_ID&p={\"clase\": \"agora\",\"accion\":\"consultaAgora\",\"id\":\"" + objDataJuzgado.id + "\",\"fecha\":\"" + fechaAgora + "\",\"dsn\":\"" + objDataJuzgado.dsn + "\"";
+                var apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"agora\",\"accion\":\"consultaAgora\",\"id\":\"" + objDataJuzgado.id + "\",\"fecha\":\"" + fechaAgora + "\",\"dsn\":\"" + objDataJuzgado.dsn + "\"";
                 apiUrl += dataJsonVisita;
                 apiUrl += "}";
                 listAgora = new ObservableCollection<dataRestAgora>();

@@ -194,7 +194,7 @@ namespace Applicacion.ViewModels
                     nombreUsuario = Xamarin.Forms.Application.Current.Properties["nombreUsuario"].ToString();
                 }
 
-                var apiUrl = "https://api.tribunal.example/movily/rest/?u=YOUR_APP_ID&p={\"clase\": \"tribunal\",\"accion\":\"traeDocumentoGestionAutorizada_isirce\",\"idArchivo\":\"" + Actuacion.idArchivo + "\",\"ClaveDependencia\":\"" + claveDependenica + "\",\"UsuarioSistema\":\"" + nombreUsuario + "\"";
+                var apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeDocumentoGestionAutorizada_isirce\",\"idArchivo\":\"" + Actuacion.idArchivo + "\",\"ClaveDependencia\":\"" + claveDependenica + "\",\"UsuarioSistema\":\"" + nombreUsuario + "\"";
                 apiUrl += "}";
 
                 var content = await client.GetStringAsync(apiUrl);

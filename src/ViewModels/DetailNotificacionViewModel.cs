@@ -154,7 +154,7 @@ namespace Applicacion.ViewModels
 
                 // The p parameter is raw JSON; datosVisita opens with a comma and the closing
                 // brace is added after it, so this order must stay.
-                string url = @"https://api.judicial-portal.example/movily/rest/?u=YOUR_API_KEY&p={""clase"":""notificaciones"",""accion"":""traeNotificacion"",""correo"":""" + usuario + @""",""idcedula"":""" + idcedula + @"""";
+                string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"":""notificaciones"",""accion"":""traeNotificacion"",""correo"":""" + usuario + @""",""idcedula"":""" + idcedula + @"""";
                 url += datosVisita;
                 url += @"}";
                 var content = await client.GetStringAsync(url);
@@ -236,7 +236,7 @@ namespace Applicacion.ViewModels
                 {
                     usuario = Application.Current.Properties["correo"].ToString();
                 }
-                string url = @"https://api.judicial-portal.example/movily/rest/?u=YOUR_API_KEY&p={""clase"":""notificaciones"",""accion"":""traeDoctoNotificacion"",""correo"":""" + usuario + @""",""idcedula"":""" + DoctoNotif.idCedula + @""",""idarchivo"":""" + DoctoNotif.idArchivo + @"""";
+                string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"":""notificaciones"",""accion"":""traeDoctoNotificacion"",""correo"":""" + usuario + @""",""idcedula"":""" + DoctoNotif.idCedula + @""",""idarchivo"":""" + DoctoNotif.idArchivo + @"""";
                 url += datosVisita;
                 url += @"}";
                 var content = await client.GetStringAsync(url);

@@ -83,7 +83,7 @@ namespace Applicacion.ViewModels
                 }
                 Internet = false;
 
-                string url = @"https://api.judicial-portal.example/movily/rest/?u=YOUR_API_KEY&p={""clase"": ""noticias"",""accion"":""consultaDetalleNoticia"",""id"":""" + idNoticia + @"""";
+                string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"": ""noticias"",""accion"":""consultaDetalleNoticia"",""id"":""" + idNoticia + @"""";
                 url += @"}";
                 var content = await client.GetStringAsync(url);
                 resultRestDetalleNoticia ObjDetalleNoticia = JsonConvert.DeserializeObject<resultRestDetalleNoticia>(content);

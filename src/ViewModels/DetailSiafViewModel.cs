@@ -161,7 +161,7 @@ namespace Applicacion.ViewModels
             datosVisita += @"""version"":""" + DeviceInfo.VersionString + @"""";
 			datosVisita += @"}";
 
-            string url = @"https://api.judicial-portal.example/movily/rest/?u=YOUR_API_KEY&p={""clase"": ""siaf"",""accion"":""validaSiaf"",""clave"":""" + clave + @""",""idfondo"":""" + fondo + @"""";
+            string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"": ""siaf"",""accion"":""validaSiaf"",""clave"":""" + clave + @""",""idfondo"":""" + fondo + @"""";
             url += datosVisita;
             url += @"}";
 
@@ -254,7 +254,7 @@ namespace Applicacion.ViewModels
         {
             IsBusy = true;
             // This request carries no dataVisita block, unlike validaSiaf.
-            string url = @"https://api.judicial-portal.example/movily/rest/?u=YOUR_API_KEY&p={""clase"": ""siaf"",""accion"":""consultaEstadoCuenta"",""expediente"":""" + expediente + @"""";
+            string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"": ""siaf"",""accion"":""consultaEstadoCuenta"",""expediente"":""" + expediente + @"""";
             url += @",""ident"":""" + ident + @"""";
             url += @",""idfondo"":""" + fondo + @"""";
             url += @"}";

@@ -134,7 +134,7 @@ namespace Applicacion.ViewModels
                 Internet = false;
 
                 // The id is inserted unescaped into the JSON of the p parameter.
-                string url = @"https://api.judicial-portal.example/movily/rest/?u=YOUR_API_KEY&p={""clase"": ""personal"",""accion"":""consultaDetallePersona"",""id"":""" + ObjPersona.id + @"""";
+                string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"": ""personal"",""accion"":""consultaDetallePersona"",""id"":""" + ObjPersona.id + @"""";
                 url += datosVisita;
                 url += @"}";
                 var content = await client.GetStringAsync(url);

@@ -145,7 +145,7 @@ namespace Applicacion.ViewModels
                 }
 
                 this.Internet = false;
-                String strUrl = "https://sistemas.tribunal.example/movil/rest/?u=API_USER_PLACEHOLDER&p={\"clase\": \"tribunal\",\"accion\":\"consultaMaterias\"";
+                String strUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"consultaMaterias\"";
                 strUrl += "}";
 
                 // The collection is replaced before the request, but no change is raised for
@@ -213,7 +213,7 @@ namespace Applicacion.ViewModels
 
                 // Values are put into the JSON and URL text without escaping. A quote or an
                 // ampersand in the email or user name changes the request.
-                String strUrl = "https://sistemas.tribunal.example/movil/rest/?u=API_USER_PLACEHOLDER&p={\"clase\": \"tribunal\",\"accion\":\"traeDependenciasAutorizadas_isirce\",\"CorreoElectronico\":\"" + correo + "\",\"UsuarioSistema\":\"" + nombreUsuario + "\"";
+                String strUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeDependenciasAutorizadas_isirce\",\"CorreoElectronico\":\"" + correo + "\",\"UsuarioSistema\":\"" + nombreUsuario + "\"";
                 strUrl += "}";
 
                 dependenciasAutorizadas = new ObservableCollection<dataRestTribunalJuzgados>();
@@ -271,7 +271,7 @@ namespace Applicacion.ViewModels
                 }
 
                 this.Internet = false;
-                String strUrl = "https://sistemas.tribunal.example/movil/rest/?u=API_USER_PLACEHOLDER&p={\"clase\": \"tribunal\",\"accion\":\"consultaJuzgados\",\"idMateria\":\"" + idMateria + "\"";
+                String strUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"consultaJuzgados\",\"idMateria\":\"" + idMateria + "\"";
                 strUrl += "}";
 
                 juzgados = new ObservableCollection<dataRestTribunalJuzgados>();

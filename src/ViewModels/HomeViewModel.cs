@@ -72,7 +72,7 @@ namespace Applicacion.ViewModels
             {
                 Applicacion.utils.Globales objGlDialogBox = new Globales();
 
-                String strUrl = "https://sistemas.tribunal.example/movil/rest/?u=API_USER_PLACEHOLDER&p={\"clase\": \"avisos\",\"accion\":\"consultaAvisoPrivacidad\"";
+                String strUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"avisos\",\"accion\":\"consultaAvisoPrivacidad\"";
                 strUrl += "}";
 
                 var content = await client.GetStringAsync(strUrl);

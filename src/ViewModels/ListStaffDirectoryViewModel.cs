@@ -88,7 +88,7 @@ namespace Applicacion.ViewModels
                 listaPersonal = new ObservableCollection<dataRestPersonal>();
                 // The filter text is inserted without escaping. Quotes, spaces or ampersands in
                 // strFiltro can break the JSON or the query string.
-                String strUrl = "https://sistemas.tribunal.example/movil/rest/?u=API_USER_PLACEHOLDER&p={\"clase\":\"personal\",\"accion\":\"consultaPersonal\",\"tipo\":\"" + objTipoBusqueda.id + "\",\"filtro\":\"" + strFiltro + "\",\"idadscripcion\":\"" + objAdscripcionBusqueda.id + "\"";
+                String strUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\":\"personal\",\"accion\":\"consultaPersonal\",\"tipo\":\"" + objTipoBusqueda.id + "\",\"filtro\":\"" + strFiltro + "\",\"idadscripcion\":\"" + objAdscripcionBusqueda.id + "\"";
                 strUrl += dataVisita;
                 strUrl += "}";
                 var content = await client.GetStringAsync(strUrl);

@@ -309,7 +309,7 @@ namespace Applicacion.ViewModels
                 {
                     // The request is a JSON object put together by string concatenation inside the
                     // p query parameter; the id is inserted as received.
-                    string strUrl = "https://citas-tribunal.example/movil/rest/?u=YOUR_APP_KEY&p={" +
+                    string strUrl = utils.Globales.GBLstrUrlWebservice + "{" +
                         "\"clase\": \"citas\"," +
                         "\"accion\":\"cancelarCita\"," +
                         "\"id_cita_registro\":\"" + idCitaRegistro + "\"," +
@@ -371,7 +371,7 @@ namespace Applicacion.ViewModels
 
             try
             {
-                string strUrl = "https://citas-tribunal.example/movil/rest/?u=YOUR_APP_KEY&p={" +
+                string strUrl = utils.Globales.GBLstrUrlWebservice + "{" +
                     "\"clase\": \"citas\"," +
                     "\"accion\":\"getAdscripciones\"";
                 strUrl += dataVisitante;
@@ -469,7 +469,7 @@ namespace Applicacion.ViewModels
             this.IsBusy = true;
             try
             {
-                string strUrl = "https://citas-tribunal.example/movil/rest/?u=YOUR_APP_KEY&p={" +
+                string strUrl = utils.Globales.GBLstrUrlWebservice + "{" +
                     "\"clase\": \"citas\"," +
                     "\"accion\":\"getRegistros\"," +
                     "\"dispositivo_id\":\"" + App.id + "\"}";
@@ -555,7 +555,7 @@ namespace Applicacion.ViewModels
                     string arrayTramites = JsonConvert.SerializeObject(tramitesArray);
 
                     //realizar la consulta
-                    string strUrl = "https://citas-tribunal.example/movil/rest/?u=YOUR_APP_KEY&p={" +
+                    string strUrl = utils.Globales.GBLstrUrlWebservice + "{" +
                         "\"clase\": \"citas\"," +
                         "\"accion\":\"getHorarios\"," +
                         "\"fecha\":\"" + fecha + "\"," +
@@ -607,7 +607,7 @@ namespace Applicacion.ViewModels
 
             try
             {
-                string strUrl = "https://citas-tribunal.example/movil/rest/?u=YOUR_APP_KEY&p={" +
+                string strUrl = utils.Globales.GBLstrUrlWebservice + "{" +
                     "\"clase\": \"citas\"," +
                     "\"accion\":\"getContacto\"," +
                     "\"id_cita_adscripcion\":\"" + cveJuzgado + "\"}";
@@ -661,7 +661,7 @@ namespace Applicacion.ViewModels
 
             try
             {
-                string strUrl = "https://citas-tribunal.example/movil/rest/?u=YOUR_APP_KEY&p={" +
+                string strUrl = utils.Globales.GBLstrUrlWebservice + "{" +
                     "\"clase\": \"citas\"," +
                     "\"accion\":\"getServicios\"," +
                     "\"id_cita_adscripcion\":\"" + cveJuzgado + "\"}";
@@ -699,7 +699,7 @@ namespace Applicacion.ViewModels
 
             try
             {
-                string strUrl = "https://citas-tribunal.example/movil/rest/?u=YOUR_APP_KEY&p={" +
+                string strUrl = utils.Globales.GBLstrUrlWebservice + "{" +
                     "\"clase\": \"citas\"," +
                     "\"accion\":\"getMaterias\"," +
                     "\"id_cita_adscripcion\":\"" + cveJuzgado + "\"}";

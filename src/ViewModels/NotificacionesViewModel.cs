@@ -172,7 +172,7 @@ namespace Applicacion.ViewModels
                     // inspect.
                     listNotificaciones = new ObservableCollection<dataRestNotificaciones>();
                     //realizar la consulta
-                    string strUrl = "https://citas-tribunal.example/movil/rest/?u=YOUR_APP_KEY&p={" +
+                    string strUrl = utils.Globales.GBLstrUrlWebservice + "{" +
                     "\"clase\":\"notificaciones\"," +
                     "\"accion\":\"consultaNotificaciones\"," +
                     "\"correo\":\"" + correo + "\"," +

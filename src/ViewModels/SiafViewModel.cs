@@ -17,6 +17,7 @@ using ZXing.Net.Mobile.Forms;
 using ZXing.QrCode;
 using ZXing.Mobile;
 using Xamarin.Essentials;
+using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
 
 namespace Applicacion.ViewModels
 {
@@ -98,7 +99,7 @@ namespace Applicacion.ViewModels
                     Internet = false;
                 }
                 // Unlike the other lists, this request sends no dataVisita block.
-                string uri = "https://services.example/mobile/rest/?u=API_USER_PLACEHOLDER&p={\"clase\": \"siaf\",\"accion\":\"consultaFondosMixtos\"";
+                string uri = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"siaf\",\"accion\":\"consultaFondosMixtos\"";
                 uri += "}";
                 fondos = new ObservableCollection<dataRestFondoMixto>();
 

@@ -86,7 +86,7 @@ namespace Applicacion.ViewModels
                 // available even if the request fails.
                 adscripcionBusqueda.Add(new rsAdscripcionBusqueda { id = "0", descripcion = "Poder Judicial" });
                 // An empty filtro asks for all departments.
-                string uri = "https://services.example/mobile/rest/?u=API_USER_PLACEHOLDER&p={\"clase\":\"personal\",\"accion\":\"consultaAdscripciones\",\"filtro\":\"\"";
+                string uri = utils.Globales.GBLstrUrlWebservice + "{\"clase\":\"personal\",\"accion\":\"consultaAdscripciones\",\"filtro\":\"\"";
                 uri += parameters;
                 uri += "}";
 

@@ -78,8 +78,8 @@ namespace Applicacion.Views
                     Internet = false;
                 }
                 //URL de consulta al servicio
-                string url = "https://api.example/rest/?u=APP_ID_PLACEHOLDER" +
-                    "&p={\"clase\":\"acerca\",\"accion\":\"consultaAcerca\"" + campos + "}";
+                string url = utils.Globales.GBLstrUrlWebservice +
+                    "{\"clase\":\"acerca\",\"accion\":\"consultaAcerca\"" + campos + "}";
                 //Lista de datos Acerca
                 var accs = new List<resultRestAcerca>();
 

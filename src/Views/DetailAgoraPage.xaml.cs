@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Applicacion.Models;
 using Xamarin.Essentials;
-using Applicacion.Api;
 using Applicacion.ViewModels;
 using Newtonsoft.Json.Linq;
 

@@ -1,4 +1,3 @@
-using Applicacion.Data;
 using Applicacion.Models;
 using Applicacion.ViewModels;
 using System;

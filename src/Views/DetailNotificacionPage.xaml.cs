@@ -1,4 +1,3 @@
-using Applicacion.Utils;
 using Applicacion.ViewModels;
 using Applicacion.Models;
 using System;

@@ -44,7 +44,7 @@ namespace Applicacion.Views
 
             // Asks the server to deactivate this device's push token for the stored case key and
             // fund.
-            var url = "https://services.example/mobile/rest/?u=YOUR_APP_ID&p={\"clase\": \"siaf\",\"accion\":\"desactivaToken\",\"clave\":\"" + clave + "\"";
+            var url = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"siaf\",\"accion\":\"desactivaToken\",\"clave\":\"" + clave + "\"";
             url += ",\"idfondo\":\"" + fondo + "\"";
             url += ",\"token\":\"" + tokenAux + "\"";
             url += "}";

@@ -141,7 +141,7 @@ namespace Applicacion.Views
 
                     // The parameters travel as one JSON object in the p query value; escaping
                     // keeps its quotes, braces and the user's text from breaking the query string.
-                    string traeGestionesAutorizadas = "https://sistemas.tribunal.example/movil/rest/?u=YOUR_APP_ID&p=" + Uri.EscapeDataString(JsonConvert.SerializeObject(parametros));
+                    string traeGestionesAutorizadas = utils.Globales.GBLstrUrlWebservice + Uri.EscapeDataString(JsonConvert.SerializeObject(parametros));
 
                     gestionesAutorizadas = new ObservableCollection<dataRestTribunalGestionesAutorizadas>();
 

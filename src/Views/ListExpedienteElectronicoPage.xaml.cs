@@ -99,7 +99,7 @@ namespace Applicacion.Views
                 // ClaveDependencia and name go in unescaped, so a quote or ampersand in any of
                 // them changes the request. An empty name is sent when no "nombreUsuario" property
                 // is stored.
-                var uri = "https://sistemas.tribunal.example/movily/rest/?u=YOUR_API_USER&p={\"clase\": \"tribunal\",\"accion\":\"traeHistorialGestionAutorizada_isirce\",\"idGestion\":\"" + itemSelectedData.id + "\",\"ClaveDependencia\":\"" +ClaveDependencia+ "\",\"UsuarioSistema\":\"" + name + "\"";
+                var uri = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeHistorialGestionAutorizada_isirce\",\"idGestion\":\"" + itemSelectedData.id + "\",\"ClaveDependencia\":\"" +ClaveDependencia+ "\",\"UsuarioSistema\":\"" + name + "\"";
 
                 // Closes the JSON object opened in the "p" parameter; without it the service
                 // receives an unterminated object.

@@ -58,7 +58,7 @@ namespace Applicacion.Views
 
                         var parametrosLogin = "{\"clase\": \"tribunal\",\"accion\":\"login\",\"correo\":" + JsonConvert.ToString(user.Text) + ",\"password\":" + JsonConvert.ToString(password.Text);
                         parametrosLogin += "}";
-                        var contentLogin = "https://servicios.example/movily/rest/?u=YOUR_API_USER&p=" + Uri.EscapeDataString(parametrosLogin);
+                        var contentLogin = utils.Globales.GBLstrUrlWebservice + Uri.EscapeDataString(parametrosLogin);
 
                         var responseLogin = await client.GetStringAsync(contentLogin);
                         resultRestTribunalLogin oRestResultLogin = JsonConvert.DeserializeObject<resultRestTribunalLogin>(responseLogin);

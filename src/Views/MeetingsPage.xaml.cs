@@ -432,7 +432,7 @@ namespace Applicacion.Views
                 var notas_reg = HttpUtility.UrlEncode(notas.Text.Replace('\"', '\''));
 
                 // The whole request is one JSON object carried in the p query parameter of a GET.
-                String strUrl = "https://sistemas.example/movily/rest/?u=YOUR_API_USER&p={\"clase\": \"citas\",\"accion\":\"registrarCita\",\"dispositivo_id\":\"" + dispositivoId + "\",\"fecha\":\"" + fechaCita_aux + "\",\"hora_inicio\":\"" + hora_cita + "\",\"id_cita_adscripcion\":\"" + cve_juzgado + "\",\"id_cita_estatus\":\"" + id_cita_estatus + "\",\"nombre\":\"" + nombre_reg + "\",\"paterno\":\"" + paterno_reg + "\",\"materno\":\"" + materno_reg + "\",\"telefono\":\"" + telefono_reg + "\",\"correo\":\"" + correo_reg + "\",\"numero_tramites\":\"" + numero_tramites + "\",\"tramites\":" + arrayTramites + ",\"condicion_especial\":\"" + condicion_reg + "\",\"notas_adicionales\":\"" + notas_reg + "\"}";
+                String strUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"citas\",\"accion\":\"registrarCita\",\"dispositivo_id\":\"" + dispositivoId + "\",\"fecha\":\"" + fechaCita_aux + "\",\"hora_inicio\":\"" + hora_cita + "\",\"id_cita_adscripcion\":\"" + cve_juzgado + "\",\"id_cita_estatus\":\"" + id_cita_estatus + "\",\"nombre\":\"" + nombre_reg + "\",\"paterno\":\"" + paterno_reg + "\",\"materno\":\"" + materno_reg + "\",\"telefono\":\"" + telefono_reg + "\",\"correo\":\"" + correo_reg + "\",\"numero_tramites\":\"" + numero_tramites + "\",\"tramites\":" + arrayTramites + ",\"condicion_especial\":\"" + condicion_reg + "\",\"notas_adicionales\":\"" + notas_reg + "\"}";
 
                 var stringTask = await client.GetStringAsync(strUrl);
 
@@ -615,6 +615,48 @@ namespace Applicacion.Views
                 var cve_juzgado = (string)selectedItem.GetType().GetProperty("id_cita_adscripcion").GetValue(selectedItem);
 
                 ((MeetingsViewModel)this.BindingContext).cargandoHorarios(fechaCita_aux, cve_juzgado, tramitesArray);
+            }
+        }
+
+        /// <summary>
+        /// Pads the case number with leading zeros to six digits, so "42" becomes "000042".
+        /// Assigning Text raises TextChanged again, but at six characters nothing more changes.
+        /// </summary>
+        void OnNumeroChanged(object sender, TextChangedEventArgs e)
+        {
+            if (numero.Text.Length > 0)
+            {
+                int final = 6 - numero.Text.Length;
+                if (final > 0)
+                {
+                    for (int i = 0; i < final; i++)
+                    {
+                        numero.Text = "0" + numero.Text;
+                    }
+                }
+                // Keeps only the first six characters, which always exist after the padding above.
+                numero.Text = numero.Text.Substring(0, 6);
+            }
+        }
+
+        /// <summary>
+        /// Keeps the year at four digits. A value above the current year loses its last digit, so
+        /// "2999" becomes "299" and the user has to retype it.
+        /// </summary>
+        void OnAnioChanged(object sender, TextChangedEventArgs e)
+        {
+            if (anio.Text.Length > 4)
+            {
+                anio.Text = anio.Text.Substring(0, 4);
+            }
+            else
+            {
+                // Compared on every keystroke, so a partial entry such as "20" passes because it
+                // is below the current year.
+                int fecha = DateTime.Now.Year;
+                if(anio.Text.Length > 0)
+                    if (Convert.ToInt32(anio.Text) > fecha)
+                        anio.Text = anio.Text.Substring(0, 3);
             }
         }
 

@@ -117,7 +117,7 @@ namespace Applicacion.Views
                 bool verSaldos = false;
                 dataRestFondoMixto selectedItem = (dataRestFondoMixto)fondoAux.SelectedItem;
                 ((ViewModels.SiafViewModel)BindingContext).IsBusy = true;
-                string url = "https://api.example/rest/?u=YOUR_APP_KEY&p={\"clase\": \"siaf\",\"accion\":\"validaSiaf\",\"clave\":\""+clave+"\"";
+                string url = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"siaf\",\"accion\":\"validaSiaf\",\"clave\":\""+clave+"\"";
                 url += ",\"idfondo\":\"" + selectedItem.idFondoMixto + "\"";
                 url += ",\"all\":\"0\"";
                 string tokenFPN = Preferences.Get("tokenFPN", "");

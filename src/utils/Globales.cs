@@ -18,7 +18,7 @@ public class Globales
         /// <summary>
         /// The base address ends at p=, and callers append a JSON object to it.
         /// </summary>
-        public const string GBLstrUrlWebservice = "https://services.example/mobile/rest/?u=API_USER_PLACEHOLDER&p=";
+        public static string GBLstrUrlWebservice = "https://services.example/mobile/rest/?u=API_USER_PLACEHOLDER&p=";
 
         public Globales() {
             HttpClientHandler handler = new HttpClientHandler();
@@ -66,7 +66,7 @@ public class Globales
                 {
                     return;
                 }
-                string uri = "https://services.example/mobile/rest/?u=API_USER_PLACEHOLDER&p={\"clase\":\"visitas\",\"accion\":\"registraVisita\"";
+                string uri = GBLstrUrlWebservice + "{\"clase\":\"visitas\",\"accion\":\"registraVisita\"";
                 uri += param;
                 uri += parameters;
                 uri += "}";
