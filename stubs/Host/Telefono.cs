@@ -167,6 +167,15 @@ namespace Host
             Terminar(tarea);
         }
 
+        /// <summary>A tap on an item or menu item of the Shell's flyout, by its title.</summary>
+        public void Menu(string titulo) => EnUI(() =>
+        {
+            var controlador = (IShellController)Shell;
+            var elemento = controlador.GenerateFlyoutGrouping().SelectMany(grupo => grupo)
+                .First(e => (e as BaseShellItem)?.Title == titulo || (e as MenuItem)?.Text == titulo);
+            controlador.OnFlyoutItemSelected(elemento);
+        });
+
         /// <summary>The phone's back button.</summary>
         public void Atras()
         {
