@@ -62,11 +62,15 @@ namespace Host
             switch (elemento)
             {
                 case ListView lista:
-                    return ((ITemplatedItemsView<Cell>)lista).TemplatedItems.Cast<Element>();
+                    var controlador = (IListViewController)lista;
+                    return new[] { controlador.HeaderElement }.Concat(((ITemplatedItemsView<Cell>)lista).TemplatedItems)
+                        .Concat(new[] { controlador.FooterElement }).Where(e => e != null);
                 case ViewCell celda:
                     return celda.View == null ? Enumerable.Empty<Element>() : new Element[] { celda.View };
                 case ItemsView coleccion:
                     return Filas(coleccion);
+                case Page pagina when Shell.GetTitleView(pagina) is View titulo:
+                    return new Element[] { titulo }.Concat(((IElementController)pagina).LogicalChildren);
                 default:
                     return ((IElementController)elemento).LogicalChildren;
             }

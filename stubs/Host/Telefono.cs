@@ -207,8 +207,21 @@ namespace Host
 
         public void Pulsar(string texto) => Pulsar(Boton(texto));
 
-        /// <summary>A Button's or ImageButton's click.</summary>
-        public void Pulsar(Element boton) => EnUI(() => ((IButtonController)boton).SendClicked());
+        /// <summary>A Button's or ImageButton's tap: pressed, released, clicked.</summary>
+        public void Pulsar(Element boton) => EnUI(() =>
+        {
+            var control = (IButtonController)boton;
+            control.SendPressed();
+            control.SendReleased();
+            control.SendClicked();
+        });
+
+        /// <summary>A tap on a toolbar item of the page on screen (of a NavigationPage's current page).</summary>
+        public void Herramienta(string texto) => EnUI(() =>
+        {
+            var pagina = Pagina is NavigationPage navegacion ? navegacion.CurrentPage : Pagina;
+            ((IMenuItemController)pagina.ToolbarItems.First(t => t.Text == texto)).Activate();
+        });
 
         /// <summary>A tap on a view's TapGestureRecognizer.</summary>
         public void Tocar(View vista) => EnUI(() =>

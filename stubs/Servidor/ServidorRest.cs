@@ -392,6 +392,12 @@ public sealed class ServidorRest : IDisposable
         }));
     }
 
+    /// <summary>The push tokens kept for that account (read-only copy).</summary>
+    public string[] TokensSiaf(string fondo, string clave)
+    {
+        lock (_lock) return _tokens.TryGetValue(fondo + "|" + clave, out var set) ? set.ToArray() : new string[0];
+    }
+
     JObject DesactivaToken(JObject q)
     {
         bool quitado = _tokens.TryGetValue(S(q, "idfondo") + "|" + S(q, "clave"), out var set) && set.Remove(S(q, "token"));
