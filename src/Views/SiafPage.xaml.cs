@@ -24,10 +24,10 @@ namespace Applicacion.Views
 
         protected override void OnAppearing()
         {
-            // An empty string means no office has been stored yet, so the first office in the list
-            // is selected instead.
+            // The stored office (or else the first one) is selected only while none is, so coming
+            // back from the scanner keeps the office the user chose.
             string idFondoAux = Preferences.Get("storeFondoAux", "");
-            if (idFondoAux != "")
+            if (idFondoAux != "" && fondoAux.SelectedIndex == -1)
             {
                 // The stored office is matched by idFondoMixto. If no item matches, the selection
                 // is left as it was.
@@ -41,7 +41,7 @@ namespace Applicacion.Views
                     }
                 }
             }
-            else
+            else if (fondoAux.SelectedIndex == -1)
             {
                 fondoAux.SelectedIndex = 0;
             }
