@@ -61,7 +61,7 @@ namespace Host
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("Sin almacenamiento aislado en el anfitrión");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new Almacen();
 
         public void OpenUriAction(Uri uri) => Console.WriteLine("[abre] " + uri);
 
@@ -107,6 +107,20 @@ namespace Host
             timer?.Dispose();
             timer = null;
         }
+    }
+
+    /// <summary>The app's isolated storage (UriImageSource keeps its image cache there): a folder of the data folder.</summary>
+    sealed class Almacen : IIsolatedStorageFile
+    {
+        static string Ruta(string path) => Path.Combine(Telefono.CarpetaDatos, "almacen", path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Ruta(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Ruta(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Ruta(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Ruta(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Ruta(path), mode, access, share));
     }
 
     sealed class RecursosDelSistema : ISystemResourcesProvider

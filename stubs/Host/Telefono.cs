@@ -3,7 +3,7 @@
 // does), answers alerts and action sheets, and raises the controls' own events.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -44,6 +44,7 @@ namespace Host
         /// <summary>Answers for the next alerts (true/false or the button's text) and action sheets (the option's text).</summary>
         public Queue<object> Respuestas { get; } = new Queue<object>();
         int httpEnCurso;
+        readonly Peticiones peticiones;
         DateTime ultimaHttp = DateTime.UtcNow;
 
         Telefono()
@@ -59,11 +60,7 @@ namespace Host
                 MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, Alerta);
                 MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, HojaDeAcciones);
             });
-            DiagnosticListener.AllListeners.Subscribe(new Observador<DiagnosticListener>(escucha =>
-            {
-                if (escucha.Name == "HttpHandlerDiagnosticListener")
-                    escucha.Subscribe(new Observador<KeyValuePair<string, object>>(ContarHttp), (nombre, a, b) => nombre.StartsWith("System.Net.Http.HttpRequestOut"));
-            }));
+            peticiones = new Peticiones { AlCambiar = ContarHttp };
         }
 
         /// <summary>Xamarin.Forms keeps its platform in statics, so a process has one phone.</summary>
@@ -95,11 +92,11 @@ namespace Host
                     Mostrar(hijo);
         }
 
-        void ContarHttp(KeyValuePair<string, object> evento)
+        void ContarHttp(bool empieza)
         {
-            if (evento.Key.EndsWith(".Start"))
+            if (empieza)
                 Interlocked.Increment(ref httpEnCurso);
-            else if (evento.Key.EndsWith(".Stop"))
+            else
                 Interlocked.Decrement(ref httpEnCurso);
             ultimaHttp = DateTime.UtcNow;
         }
@@ -250,13 +247,26 @@ namespace Host
             Esperar();
         }
 
-        sealed class Observador<T> : IObserver<T>
+        /// <summary>
+        /// Every HttpClient request, from the moment it is asked for to the end of its body:
+        /// System.Net.Http writes these events on the caller's thread, before a new handler goes
+        /// off to the thread pool to set itself up (its first request may start there much later).
+        /// </summary>
+        sealed class Peticiones : EventListener
         {
-            readonly Action<T> alRecibir;
-            public Observador(Action<T> alRecibir) { this.alRecibir = alRecibir; }
-            public void OnNext(T valor) => alRecibir(valor);
-            public void OnError(Exception error) { }
-            public void OnCompleted() { }
+            public Action<bool> AlCambiar;
+
+            protected override void OnEventSourceCreated(EventSource fuente)
+            {
+                if (fuente.Name == "System.Net.Http")
+                    EnableEvents(fuente, EventLevel.Informational);
+            }
+
+            protected override void OnEventWritten(EventWrittenEventArgs evento)
+            {
+                if (evento.EventName == "RequestStart" || evento.EventName == "RequestStop")
+                    AlCambiar?.Invoke(evento.EventName == "RequestStart");
+            }
         }
     }
 }
