@@ -26,6 +26,8 @@ public sealed class ServidorRest : IDisposable
     readonly JArray _citas = new JArray();          // bookings made while running
     readonly Dictionary<string, HashSet<string>> _tokens = new Dictionary<string, HashSet<string>>(); // "fondo|clave"
     readonly Dictionary<string, int> _visitas = new Dictionary<string, int>();
+    readonly List<JObject> _registros = new List<JObject>();
+    int _peticiones;
     int _siguienteCita = 1;
     HttpListener _listener;
     string _base = "";
@@ -59,6 +61,12 @@ public sealed class ServidorRest : IDisposable
         new Thread(Escuchar) { IsBackground = true, Name = "Servidor" }.Start(_listener);
         return _base;
     }
+
+    /// <summary>The visit requests received, as sent, oldest first (for tests to read).</summary>
+    public List<JObject> Visitas { get { lock (_lock) return _registros.ToList(); } }
+
+    /// <summary>How many requests to the web service arrived.</summary>
+    public int Peticiones { get { lock (_lock) return _peticiones; } }
 
     public void Dispose()
     {
@@ -100,7 +108,7 @@ public sealed class ServidorRest : IDisposable
             if (ruta.EndsWith("/rest/") || ruta.EndsWith("/rest"))
             {
                 JObject r;
-                lock (_lock) r = Accion(LeerP(ctx.Request.RawUrl));
+                lock (_lock) { _peticiones++; r = Accion(LeerP(ctx.Request.RawUrl)); }
                 cuerpo = Encoding.UTF8.GetBytes(r.ToString(Formatting.None));
             }
             else
@@ -230,6 +238,7 @@ public sealed class ServidorRest : IDisposable
     {
         string clave = S(q["dataVisita"], "seccion_id") + "/" + S(q["dataVisita"], "accion_seccion_id");
         _visitas[clave] = _visitas.TryGetValue(clave, out int n) ? n + 1 : 1;
+        _registros.Add(q);
         var r = Ok(new JArray(), "Visita registrada");
         r["totalCount"] = _visitas.Values.Sum();
         return r;

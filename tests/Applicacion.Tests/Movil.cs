@@ -19,6 +19,8 @@ namespace Applicacion.Tests
     {
         ServidorRest servidor;
         public Telefono Telefono { get; }
+        /// <summary>The server of the current start.</summary>
+        public ServidorRest Servidor => servidor;
 
         public Movil()
         {
