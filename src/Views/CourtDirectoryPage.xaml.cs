@@ -26,7 +26,7 @@ namespace Applicacion.Views
             string filtro = "";
             try
             {
-                if (BindingContext == null)
+                if (!(BindingContext is CourtDirectoryViewModel))
                 {
                     filtroDependencia.Text = filtro;
                     BindingContext = new CourtDirectoryViewModel(filtro);
