@@ -61,7 +61,7 @@ namespace Host
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("Sin almacenamiento aislado en el anfitrión");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new Almacen();
 
         public void OpenUriAction(Uri uri) => Console.WriteLine("[abre] " + uri);
 
