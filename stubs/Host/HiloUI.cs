@@ -13,11 +13,14 @@ namespace Host
         readonly BlockingCollection<(SendOrPostCallback, object)> cola = new BlockingCollection<(SendOrPostCallback, object)>();
         readonly Thread hilo;
         int pendientes;
+        int operaciones;
 
         /// <summary>What the app's code threw on the UI thread (an async void that failed, say).</summary>
         public List<Exception> Errores { get; } = new List<Exception>();
         public DateTime UltimaActividad { get; private set; } = DateTime.UtcNow;
-        public bool Ocupado => Volatile.Read(ref pendientes) > 0;
+        /// <summary>Work queued, or an async void method started here (an event handler, say) still running:
+        /// its request's answer may be read after the request itself is counted as done.</summary>
+        public bool Ocupado => Volatile.Read(ref pendientes) > 0 || Volatile.Read(ref operaciones) > 0;
         public bool EnHilo => Thread.CurrentThread == hilo;
 
         public HiloUI()
@@ -65,6 +68,14 @@ namespace Host
         }
 
         public override SynchronizationContext CreateCopy() => this;
+
+        public override void OperationStarted() => Interlocked.Increment(ref operaciones);
+
+        public override void OperationCompleted()
+        {
+            UltimaActividad = DateTime.UtcNow;
+            Interlocked.Decrement(ref operaciones);
+        }
 
         /// <summary>Runs the function on the UI thread and waits for its result; its exception comes back here.</summary>
         public T Invocar<T>(Func<T> funcion)

@@ -78,7 +78,10 @@ namespace Host
                 app.DescendantAdded += (s, e) => Mostrar(e.Element);
                 Mostrar(app.MainPage);
                 if (app.MainPage is Shell shell)
+                {
                     shell.Navigated += (s, e) => Mostrar(shell.CurrentPage);
+                    Mostrar(shell.CurrentPage); // the first screen, shown before anyone looks at it
+                }
                 ((IPageController)app.MainPage).SendAppearing();
                 return (Application)app;
             });
