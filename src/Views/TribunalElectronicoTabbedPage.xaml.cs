@@ -22,9 +22,9 @@ namespace Applicacion.Views
             // on this section after a restart.
             App.Current.Properties["IsLoggedIn"] = false;
             await App.Current.SavePropertiesAsync();
-            // Shell route "login" must be registered; navigation runs only after the save
-            // completes.
-            await Shell.Current.GoToAsync("login");
+            // Absolute: Shell does not route relatively to its own items; navigation runs only
+            // after the save completes.
+            await Shell.Current.GoToAsync("//login");
         }
     }
 }
