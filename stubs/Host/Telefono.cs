@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -44,6 +45,7 @@ namespace Host
         /// <summary>Answers for the next alerts (true/false or the button's text) and action sheets (the option's text).</summary>
         public Queue<object> Respuestas { get; } = new Queue<object>();
         int httpEnCurso;
+        readonly EscuchaHttp escuchaHttp = new EscuchaHttp();
         DateTime ultimaHttp = DateTime.UtcNow;
 
         Telefono()
@@ -59,11 +61,6 @@ namespace Host
                 MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, Alerta);
                 MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, HojaDeAcciones);
             });
-            DiagnosticListener.AllListeners.Subscribe(new Observador<DiagnosticListener>(escucha =>
-            {
-                if (escucha.Name == "HttpHandlerDiagnosticListener")
-                    escucha.Subscribe(new Observador<KeyValuePair<string, object>>(ContarHttp), (nombre, a, b) => nombre.StartsWith("System.Net.Http.HttpRequestOut"));
-            }));
         }
 
         /// <summary>Xamarin.Forms keeps its platform in statics, so a process has one phone.</summary>
@@ -95,11 +92,11 @@ namespace Host
                     Mostrar(hijo);
         }
 
-        void ContarHttp(KeyValuePair<string, object> evento)
+        void ContarHttp(string evento)
         {
-            if (evento.Key.EndsWith(".Start"))
+            if (evento == "RequestStart")
                 Interlocked.Increment(ref httpEnCurso);
-            else if (evento.Key.EndsWith(".Stop"))
+            else if (evento == "RequestStop")
                 Interlocked.Decrement(ref httpEnCurso);
             ultimaHttp = DateTime.UtcNow;
         }
@@ -250,13 +247,17 @@ namespace Host
             Esperar();
         }
 
-        sealed class Observador<T> : IObserver<T>
+        /// <summary>HttpClient's own request start and stop, written on the caller's thread as the call
+        /// is made (the handler's diagnostics may start later, off the UI thread, unseen by a settle).</summary>
+        sealed class EscuchaHttp : EventListener
         {
-            readonly Action<T> alRecibir;
-            public Observador(Action<T> alRecibir) { this.alRecibir = alRecibir; }
-            public void OnNext(T valor) => alRecibir(valor);
-            public void OnError(Exception error) { }
-            public void OnCompleted() { }
+            protected override void OnEventSourceCreated(EventSource fuente)
+            {
+                if (fuente.Name == "System.Net.Http")
+                    EnableEvents(fuente, EventLevel.Informational);
+            }
+
+            protected override void OnEventWritten(EventWrittenEventArgs evento) => encendido?.ContarHttp(evento.EventName);
         }
     }
 }
