@@ -37,6 +37,7 @@ namespace Applicacion.Views
         public MeetingsPage()
         {
             InitializeComponent();
+            listMeetings.ItemTemplate = LoadDataTemplate();
 
             // The earliest date that can be picked is the next weekday after today. Today itself
             // is never offered.
