@@ -611,9 +611,6 @@ namespace Applicacion.ViewModels
                     "\"clase\": \"citas\"," +
                     "\"accion\":\"getContacto\"," +
                     "\"id_cita_adscripcion\":\"" + cveJuzgado + "\"}";
-                // This also replaces tramites with an empty collection while the contact is being
-                // loaded.
-                tramites = new ObservableCollection<dataRestCitasTramites>();
                 var response = await client.GetStringAsync(strUrl);
                 resultRestCitasContacto result = JsonConvert.DeserializeObject<resultRestCitasContacto>(response);
                 if (result.status == "success")

@@ -621,22 +621,23 @@ namespace Applicacion.Views
 
         /// <summary>
         /// Pads the case number with leading zeros to six digits, so "42" becomes "000042".
-        /// Assigning Text raises TextChanged again, but at six characters nothing more changes.
+        /// The text is padded aside and assigned once; the TextChanged that raises finds six characters.
         /// </summary>
         void OnNumeroChanged(object sender, TextChangedEventArgs e)
         {
             if (numero.Text.Length > 0)
             {
-                int final = 6 - numero.Text.Length;
+                string texto = numero.Text;
+                int final = 6 - texto.Length;
                 if (final > 0)
                 {
                     for (int i = 0; i < final; i++)
                     {
-                        numero.Text = "0" + numero.Text;
+                        texto = "0" + texto;
                     }
                 }
                 // Keeps only the first six characters, which always exist after the padding above.
-                numero.Text = numero.Text.Substring(0, 6);
+                numero.Text = texto.Substring(0, 6);
             }
         }
 
