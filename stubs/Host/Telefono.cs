@@ -28,14 +28,7 @@ namespace Host
         static Telefono encendido;
 
         /// <summary>The app's data folder, where Preferences and Application.Properties are kept.</summary>
-        public static string CarpetaDatos
-        {
-            get
-            {
-                var carpeta = Environment.GetEnvironmentVariable("APPLICACION_DATA");
-                return string.IsNullOrEmpty(carpeta) ? Path.Combine(Path.GetTempPath(), "Applicacion") : carpeta;
-            }
-        }
+        public static string CarpetaDatos => Path.GetDirectoryName(Xamarin.Essentials.Preferences.FilePath);
 
         public HiloUI Hilo { get; }
         public Plataforma Plataforma { get; }
