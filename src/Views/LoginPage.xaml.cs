@@ -85,6 +85,7 @@ namespace Applicacion.Views
                     {                        
                         ((LoginViewModel)BindingContext).IsBusy = false;
                         ((LoginViewModel)BindingContext).Internet = true;
+                        ((Button)sender).IsEnabled = true;
                         return;
                     }
                 }

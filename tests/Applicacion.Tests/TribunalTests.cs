@@ -60,6 +60,27 @@ namespace Applicacion.Tests
         }
 
         [Fact]
+        public void SinRedEntrarMuestraElAvisoYTrasReintentarEntra()
+        {
+            var telefono = movil.Nuevo();
+            telefono.Pulsar(telefono.Control<Button>("btnServicios"));
+            telefono.Escribir(telefono.Control<Entry>("user"), Correo);
+            telefono.Escribir(telefono.Control<Entry>("password"), Clave);
+            Connectivity.SetNetworkAccess(NetworkAccess.None);
+            int peticiones = movil.Servidor.Peticiones;
+
+            telefono.Pulsar(telefono.Control<Button>("login"));
+            Assert.Contains("No se tiene una conexión a internet", telefono.Pantalla());
+            Assert.Equal(peticiones, movil.Servidor.Peticiones);
+
+            Connectivity.SetNetworkAccess(NetworkAccess.Internet);
+            telefono.Pulsar(telefono.Controles<ImageButton>().Single(b => b.Source.ToString().Contains("iconReload")));
+            Assert.DoesNotContain("No se tiene una conexión a internet", telefono.Pantalla());
+            telefono.Pulsar(telefono.Control<Button>("login"));
+            Assert.IsType<ExpedienteElectronicoPage>(telefono.Pagina);
+        }
+
+        [Fact]
         public void ElExpedienteMuestraSoloLosJuzgadosAutorizadosYBuscaLaGestion()
         {
             var telefono = Entrar(movil.Nuevo(), Correo, Clave);
