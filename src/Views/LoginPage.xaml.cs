@@ -73,6 +73,7 @@ namespace Applicacion.Views
                                 Application.Current.Properties["nombreUsuario"] = dRestResultLogin.nombre + " " + dRestResultLogin.primer_apellido + " " + dRestResultLogin.segundo_apellido;
                                 Application.Current.Properties["IsLoggedIn"] = true;
                                 await Application.Current.SavePropertiesAsync();
+                                foreach (var tab in Shell.Current.FindByName<FlyoutItem>("seccionTribunal").Items) await tab.Navigation.PopToRootAsync(false);
                                 await Shell.Current.GoToAsync("///tribunale/expediente");
                             }
                         }

@@ -221,6 +221,21 @@ namespace Applicacion.Tests
         }
 
         [Fact]
+        public void EntrarDeNuevoEmpiezaAmbasPestanasEnSuPrimeraPagina()
+        {
+            var telefono = Entrar(movil.Nuevo(), Correo, Clave);
+            Consultar(telefono, "Juzgado Primero Civil");
+            telefono.Ir("//tribunale/notificaciones");
+            telefono.TocarFila(telefono.Controles<ListView>().Single(), 0);
+            Assert.IsType<DetailNotificacionPage>(telefono.Pagina);
+            telefono.Pulsar(telefono.Hilo.Invocar(() => Pantalla.Visibles(Shell.GetTitleView(telefono.Pagina)).OfType<ImageButton>().Single()));
+
+            Entrar(telefono, "sin.juzgado@correo.example", "Consulta2026");
+            telefono.Ir("//tribunale/notificaciones");
+            Assert.IsType<NotificacionesElectronicasPage>(telefono.Pagina);
+        }
+
+        [Fact]
         public void EnIOSElInicioMuestraLaNotificacionPush()
         {
             movil.Telefono.Plataforma.RuntimePlatform = Device.iOS;
