@@ -208,7 +208,7 @@ namespace Applicacion.Tests
                 Entrar(telefono, Correo, Clave);
                 camino();
                 paginas.Add(telefono.Pagina.GetType());
-                telefono.Pulsar(telefono.Hilo.Invocar(() => Pantalla.Visibles(Shell.GetTitleView(telefono.Pagina)).OfType<ImageButton>().Single()));
+                Salir(telefono);
                 Assert.IsType<LoginPage>(telefono.Pagina);
                 telefono.Arrancar<App>();
                 Assert.Equal(false, telefono.Hilo.Invocar(() => telefono.App.Properties["IsLoggedIn"]));
@@ -228,7 +228,7 @@ namespace Applicacion.Tests
             telefono.Ir("//tribunale/notificaciones");
             telefono.TocarFila(telefono.Controles<ListView>().Single(), 0);
             Assert.IsType<DetailNotificacionPage>(telefono.Pagina);
-            telefono.Pulsar(telefono.Hilo.Invocar(() => Pantalla.Visibles(Shell.GetTitleView(telefono.Pagina)).OfType<ImageButton>().Single()));
+            Salir(telefono);
 
             Entrar(telefono, "sin.juzgado@correo.example", "Consulta2026");
             telefono.Ir("//tribunale/notificaciones");
@@ -281,6 +281,10 @@ namespace Applicacion.Tests
             Assert.IsType<ExpedienteElectronicoPage>(telefono.Pagina);
             return telefono;
         }
+
+        /// <summary>The sign-out button of the page's title bar.</summary>
+        static void Salir(Telefono telefono) =>
+            telefono.Pulsar(telefono.Hilo.Invocar(() => Pantalla.Visibles(Shell.GetTitleView(telefono.Pagina)).OfType<ImageButton>().Single()));
 
         static void Consultar(Telefono telefono, string juzgado, string numero = null, string anio = null)
         {
