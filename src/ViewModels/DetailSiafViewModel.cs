@@ -156,7 +156,7 @@ namespace Applicacion.ViewModels
             string datosVisita = @",""dataVisita"":{";
             datosVisita += @"""identificador"":""" + App.id + @""",";
             datosVisita += @"""fabricante"":""" + DeviceInfo.Manufacturer + @""",";
-            datosVisita += @"""modelo"":""" + DeviceInfo.Model + @""",";
+            datosVisita += @"""modelo"":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + @",";
             datosVisita += @"""plataforma"":""" + DeviceInfo.Platform.ToString() + @""",";
             datosVisita += @"""version"":""" + DeviceInfo.VersionString + @"""";
 			datosVisita += @"}";
@@ -225,13 +225,14 @@ namespace Applicacion.ViewModels
                 {
                     mostrarAlerta("Alerta", "Error en la consulta: " + ObjSiaf.msg, "OK");
                 }
-                // IsBusy and IsShow are updated only on the success path of the try; on an
-                // exception IsBusy stays true.
+                // IsShow is set only on the success path of the try; an exception clears IsBusy
+                // in the catch.
                 IsBusy = false;
                 IsShow = true;
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 mostrarAlerta("Error: ", ex.Message.ToString(), "Ok");
             }
 
@@ -292,6 +293,7 @@ namespace Applicacion.ViewModels
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 mostrarAlerta("Error: ", ex.Message.ToString(), "Ok");
             }
         }

@@ -122,6 +122,24 @@ namespace Applicacion.Tests
         }
 
         [Fact]
+        public void SinServidorLaConsultaYElEstadoDeCuentaAvisanYDejanDeCargar()
+        {
+            var telefono = Consultar(movil.Nuevo(), Centro, Titular);
+            movil.Servidor.Dispose();
+            telefono.Pulsar("Descargar Estado de Cuenta");
+            Assert.Equal("Error: ", telefono.UltimoDialogo.Titulo);
+            Assert.Empty(telefono.Controles<ActivityIndicator>());
+
+            Connectivity.SetNetworkAccess(NetworkAccess.None);
+            telefono.Pulsar("Descargar Estado de Cuenta");
+            Connectivity.SetNetworkAccess(NetworkAccess.Internet);
+            telefono.Dialogos.Clear();
+            telefono.Pulsar(telefono.Controles<ImageButton>(b => b.Source.ToString().Contains("iconReload")).Single());
+            Assert.Equal("Error: ", telefono.UltimoDialogo.Titulo);
+            Assert.Empty(telefono.Controles<ActivityIndicator>());
+        }
+
+        [Fact]
         public void ElEstadoDeCuentaEsDelBeneficiarioElegido()
         {
             var telefono = Consultar(movil.Nuevo(), Centro, DosBeneficiarios);
