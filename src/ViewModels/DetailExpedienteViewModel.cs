@@ -194,7 +194,7 @@ namespace Applicacion.ViewModels
                     nombreUsuario = Xamarin.Forms.Application.Current.Properties["nombreUsuario"].ToString();
                 }
 
-                var apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeDocumentoGestionAutorizada_isirce\",\"idArchivo\":\"" + Actuacion.idArchivo + "\",\"ClaveDependencia\":\"" + claveDependenica + "\",\"UsuarioSistema\":\"" + nombreUsuario + "\"";
+                var apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeDocumentoGestionAutorizada_isirce\",\"idArchivo\":\"" + Actuacion.idArchivo + "\",\"ClaveDependencia\":\"" + claveDependenica + "\",\"UsuarioSistema\":" + Uri.EscapeDataString(JsonConvert.ToString(nombreUsuario));
                 apiUrl += "}";
 
                 var content = await client.GetStringAsync(apiUrl);
@@ -204,13 +204,18 @@ namespace Applicacion.ViewModels
                     var bytes = System.Convert.FromBase64String(tripResponseList.Archivo);
                     sourceStream = new MemoryStream(bytes);
                 }
+                else
+                {
+                    await Application.Current.MainPage.DisplayAlert("Alerta", "No se pudo descargar el archivo seleccionado.", "OK");
+                }
             }
             catch (Exception e)
             {
                 await Application.Current.MainPage.DisplayAlert("Error:", e.Message.ToString(), "OK");
             }
             IsBusy = false;
-            await CrossXamarinFormsSaveOpenPDFPackage.Current.SaveAndView(Guid.NewGuid().ToString() + ".pdf", "application/pdf", sourceStream, PDFOpenContext.InApp); //This will display the PDF
+            if (sourceStream.Length > 0)
+                await CrossXamarinFormsSaveOpenPDFPackage.Current.SaveAndView(Guid.NewGuid().ToString() + ".pdf", "application/pdf", sourceStream, PDFOpenContext.InApp); //This will display the PDF
         }
 
         async void loguarse()

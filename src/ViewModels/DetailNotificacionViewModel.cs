@@ -127,7 +127,7 @@ namespace Applicacion.ViewModels
             string datosVisita = @",""dataVisita"":{";
             datosVisita += @"""identificador"":""" + App.id + @""",";
             datosVisita += @"""fabricante"":""" + DeviceInfo.Manufacturer + @""",";
-            datosVisita += @"""modelo"":""" + DeviceInfo.Model + @""",";
+            datosVisita += @"""modelo"":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + @",";
             datosVisita += @"""plataforma"":""" + DeviceInfo.Platform.ToString() + @""",";
             datosVisita += @"""version"":""" + DeviceInfo.VersionString + @"""";
 			datosVisita += @"}";
@@ -152,9 +152,10 @@ namespace Applicacion.ViewModels
 
                 listDoctosNotif = new ObservableCollection<dataRestDoctosNotif>();                
 
-                // The p parameter is raw JSON; datosVisita opens with a comma and the closing
-                // brace is added after it, so this order must stay.
-                string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"":""notificaciones"",""accion"":""traeNotificacion"",""correo"":""" + usuario + @""",""idcedula"":""" + idcedula + @"""";
+                // The p parameter is JSON whose values are escaped for it and for the URL;
+                // datosVisita opens with a comma and the closing brace is added after it, so this
+                // order must stay.
+                string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"":""notificaciones"",""accion"":""traeNotificacion"",""correo"":" + Uri.EscapeDataString(JsonConvert.ToString(usuario)) + @",""idcedula"":" + Uri.EscapeDataString(JsonConvert.ToString(idcedula));
                 url += datosVisita;
                 url += @"}";
                 var content = await client.GetStringAsync(url);
@@ -194,6 +195,10 @@ namespace Applicacion.ViewModels
                         sinRegistros = true;
                     }
                 }
+                else
+                {
+                    await Application.Current.MainPage.DisplayAlert("Alerta", "Error en la consulta: " + ObjRestNotificadas.msg, "OK");
+                }
             }
             catch (Exception ex)
             {
@@ -216,7 +221,7 @@ namespace Applicacion.ViewModels
             string datosVisita = @",""dataVisita"":{";
             datosVisita += @"""identificador"":""" + App.id + @""",";
             datosVisita += @"""fabricante"":""" + DeviceInfo.Manufacturer + @""",";
-            datosVisita += @"""modelo"":""" + DeviceInfo.Model + @""",";
+            datosVisita += @"""modelo"":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + @",";
             datosVisita += @"""plataforma"":""" + DeviceInfo.Platform.ToString() + @""",";
             datosVisita += @"""version"":""" + DeviceInfo.VersionString + @"""";
 			datosVisita += @"}";
@@ -236,13 +241,13 @@ namespace Applicacion.ViewModels
                 {
                     usuario = Application.Current.Properties["correo"].ToString();
                 }
-                string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"":""notificaciones"",""accion"":""traeDoctoNotificacion"",""correo"":""" + usuario + @""",""idcedula"":""" + DoctoNotif.idCedula + @""",""idarchivo"":""" + DoctoNotif.idArchivo + @"""";
+                string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"":""notificaciones"",""accion"":""traeDoctoNotificacion"",""correo"":" + Uri.EscapeDataString(JsonConvert.ToString(usuario)) + @",""idcedula"":" + Uri.EscapeDataString(JsonConvert.ToString(DoctoNotif.idCedula)) + @",""idarchivo"":" + Uri.EscapeDataString(JsonConvert.ToString(DoctoNotif.idArchivo));
                 url += datosVisita;
                 url += @"}";
                 var content = await client.GetStringAsync(url);
                 resultRestPdfNotificacion ObjRestPDF = JsonConvert.DeserializeObject<resultRestPdfNotificacion>(content);
 
-                if (ObjRestPDF.status == "success")
+                if (ObjRestPDF.status == "success" && ObjRestPDF.data.Count > 0)
                 {
                     // If several rows come back, only the last one's bytes are kept in the stream.
                     foreach (var item in ObjRestPDF.data)
@@ -251,7 +256,6 @@ namespace Applicacion.ViewModels
                         stream = new System.IO.MemoryStream(byteArray);
                     }
 
-                    // Runs even when data is empty, then saving the initial empty MemoryStream.
                     await CrossXamarinFormsSaveOpenPDFPackage.Current.SaveAndView(Guid.NewGuid().ToString() + ".pdf", "application/pdf", stream, PDFOpenContext.InApp);
                 }
                 else

@@ -211,9 +211,9 @@ namespace Applicacion.ViewModels
                     nombreUsuario = Application.Current.Properties["nombreUsuario"].ToString();
                 }
 
-                // Values are put into the JSON and URL text without escaping. A quote or an
-                // ampersand in the email or user name changes the request.
-                String strUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeDependenciasAutorizadas_isirce\",\"CorreoElectronico\":\"" + correo + "\",\"UsuarioSistema\":\"" + nombreUsuario + "\"";
+                // Values are escaped for the JSON and for the URL, so a quote, plus sign or
+                // ampersand in the email or user name travels as it is.
+                String strUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeDependenciasAutorizadas_isirce\",\"CorreoElectronico\":" + Uri.EscapeDataString(JsonConvert.ToString(correo)) + ",\"UsuarioSistema\":" + Uri.EscapeDataString(JsonConvert.ToString(nombreUsuario));
                 strUrl += "}";
 
                 dependenciasAutorizadas = new ObservableCollection<dataRestTribunalJuzgados>();
@@ -275,6 +275,9 @@ namespace Applicacion.ViewModels
                 strUrl += "}";
 
                 juzgados = new ObservableCollection<dataRestTribunalJuzgados>();
+                // The collection instance was replaced, so bindings need this notification to
+                // pick up the new object, whatever the answer.
+                this.OnPropertyChanged("juzgados");
                 string content = await client.GetStringAsync(strUrl);
                 global.debugRest(strUrl, content);
                 var posts = JsonConvert.DeserializeObject<resultRestTribunalJuzgados>(content);
@@ -299,15 +302,13 @@ namespace Applicacion.ViewModels
                                 }
                             }
                     }
-
-                    // The collection instance was replaced, so bindings need this notification to
-                    // pick up the new object.
-                    this.OnPropertyChanged("juzgados");
+                }
+                else
+                {
+                    await Application.Current.MainPage.DisplayAlert("Alerta", "Error en la consulta: " + posts.msg, "OK");
                 }
 
-                // This also runs when status is not "success", so a failed query shows the same
-                // "no authorisations" notice.
-                if (juzgados.Count == 0)
+                if (posts.status == "success" && juzgados.Count == 0)
                 {
                     await Application.Current.MainPage.DisplayAlert("Aviso", "No tiene gestiones autorizadas para la materia seleccionada.", "OK");
                 }

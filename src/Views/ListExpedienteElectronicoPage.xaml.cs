@@ -95,11 +95,10 @@ namespace Applicacion.Views
                 {
                     name = Application.Current.Properties["nombreUsuario"].ToString();
                 }
-                // The query string carries a JSON object built by concatenation; id,
-                // ClaveDependencia and name go in unescaped, so a quote or ampersand in any of
-                // them changes the request. An empty name is sent when no "nombreUsuario" property
-                // is stored.
-                var uri = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeHistorialGestionAutorizada_isirce\",\"idGestion\":\"" + itemSelectedData.id + "\",\"ClaveDependencia\":\"" +ClaveDependencia+ "\",\"UsuarioSistema\":\"" + name + "\"";
+                // The query string carries a JSON object built by concatenation; id and
+                // ClaveDependencia go in unescaped, name escaped for the JSON and the URL. An
+                // empty name is sent when no "nombreUsuario" property is stored.
+                var uri = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeHistorialGestionAutorizada_isirce\",\"idGestion\":\"" + itemSelectedData.id + "\",\"ClaveDependencia\":\"" +ClaveDependencia+ "\",\"UsuarioSistema\":" + Uri.EscapeDataString(JsonConvert.ToString(name));
 
                 // Closes the JSON object opened in the "p" parameter; without it the service
                 // receives an unterminated object.

@@ -155,6 +155,13 @@ namespace Applicacion.Tests
             telefono.Pulsar(telefono.Boton("Ver video"));
             Assert.IsType<PlayVideoPage>(telefono.Pagina);
             Assert.Equal("(Audiencia) Audiencia preliminar", telefono.Control<Label>("titulo").Text);
+
+            // A failed download tells so and opens no empty document.
+            telefono.Atras();
+            movil.Servidor.Dispose();
+            telefono.Pulsar(telefono.Boton("Descargar"));
+            Assert.Equal("Error:", telefono.UltimoDialogo.Titulo);
+            Assert.Single(CrossXamarinFormsSaveOpenPDFPackage.Current.ShownFiles);
         }
 
         [Fact]
@@ -186,6 +193,22 @@ namespace Applicacion.Tests
             Assert.Contains("Juzgado Segundo Civil", telefono.Pantalla());
             Assert.Empty(telefono.Controles<ViewCell>());
             Assert.DoesNotContain("Archivos relacionados", telefono.Pantalla());
+        }
+
+        [Fact]
+        public void UnCorreoConSignoMasVeSusJuzgadosYSusNotificaciones()
+        {
+            var telefono = Entrar(movil.Nuevo(), "despacho+civil@correo.example", "Despacho2026");
+            telefono.Elegir(telefono.Control<Picker>("claveMateria"), "Civil");
+            Assert.Equal(new[] { "Juzgado Segundo Civil" }, telefono.Control<Picker>("claveJuzgado").Items);
+
+            telefono.Ir("//tribunale/notificaciones");
+            Assert.Equal(new[] { "14/2026" }, Avisos(telefono, "Todas"));
+            telefono.TocarFila(telefono.Controles<ListView>().Single(), 0);
+            Assert.Contains("Dependencia:\nJuzgado Segundo Civil", telefono.Pantalla());
+            CrossXamarinFormsSaveOpenPDFPackage.Current.ClearShown();
+            telefono.TocarFila(telefono.Controles<ListView>().Single(), 0);
+            Assert.Contains("auto_ejecucion_14_2026.pdf", Encoding.Latin1.GetString(File.ReadAllBytes(CrossXamarinFormsSaveOpenPDFPackage.Current.ShownFiles.Single())));
         }
 
         [Fact]
