@@ -79,7 +79,7 @@ namespace Applicacion.ViewModels
             // the payload.
             jsonVisita = jsonVisita + "\"identificador\":\"" + App.id + "\",";
             jsonVisita = jsonVisita + "\"fabricante\":\"" + DeviceInfo.Manufacturer + "\",";
-            jsonVisita = jsonVisita + "\"modelo\":\"" + DeviceInfo.Model + "\",";
+            jsonVisita = jsonVisita + "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + ",";
             jsonVisita = jsonVisita + "\"plataforma\":\"" + DeviceInfo.Platform.ToString() + "\",";
             jsonVisita = jsonVisita + "\"version\":\"" + DeviceInfo.VersionString + "\"";
             jsonVisita += "}";
@@ -174,8 +174,9 @@ namespace Applicacion.ViewModels
                                          ",\"tipo\":\"" + idTipoDependencia + "\"";
                 ulrAddress += "}";
 
-                // A new instance needs the notification below for bindings to pick it up.
+                // A new instance needs this notification for bindings to pick it up.
                 juzgados = new ObservableCollection<dataRestAgoraJuzgados>();
+                OnPropertyChanged("juzgados");
 
                 var data = await client.GetStringAsync(ulrAddress);
                 resultRestAgoraJuzgados result = JsonConvert.DeserializeObject<resultRestAgoraJuzgados>(data);
@@ -191,9 +192,6 @@ namespace Applicacion.ViewModels
                             dsn = x.dsn
                         });
                     }
-                    // Raised only on success; on error or exception the freshly emptied collection
-                    // is not announced.
-                    OnPropertyChanged("juzgados");
                 }
                 else
                 {
@@ -219,7 +217,7 @@ namespace Applicacion.ViewModels
             string jsonVisita = ",\"dataVisita\":{";
             jsonVisita = jsonVisita + "\"identificador\":\"" + App.id + "\",";
             jsonVisita = jsonVisita + "\"fabricante\":\"" + DeviceInfo.Manufacturer + "\",";
-            jsonVisita = jsonVisita + "\"modelo\":\"" + DeviceInfo.Model + "\",";
+            jsonVisita = jsonVisita + "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + ",";
             jsonVisita = jsonVisita + "\"plataforma\":\"" + DeviceInfo.Platform.ToString() + "\",";
             jsonVisita = jsonVisita + "\"version\":\"" + DeviceInfo.VersionString + "\"";
             jsonVisita += "}";

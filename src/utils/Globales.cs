@@ -52,7 +52,7 @@ public class Globales
             string parameters = ",\"dataVisita\":{";
             parameters += "\"identificador\":\"" + App.id + "\",";
             parameters += "\"fabricante\":\"" + Xamarin.Essentials.DeviceInfo.Manufacturer + "\",";
-            parameters += "\"modelo\":\"" + Xamarin.Essentials.DeviceInfo.Model + "\",";
+            parameters += "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(Xamarin.Essentials.DeviceInfo.Model)) + ",";
             parameters += "\"plataforma\":\"" + Xamarin.Essentials.DeviceInfo.Platform.ToString() + "\",";
             parameters += "\"version\":\"" + Xamarin.Essentials.DeviceInfo.VersionString + "\",";
             parameters += "\"seccion_id\":\"" + seccion_id + "\",";
