@@ -550,9 +550,9 @@ namespace Applicacion.ViewModels
                 // contents.
                 if(tramitesArray.Length > 0)
                 {
-                    // The procedures are sent as a real JSON array, embedded without quotes in the
-                    // tramites field.
-                    string arrayTramites = JsonConvert.SerializeObject(tramitesArray);
+                    // The procedures are sent as a real JSON array, URL-encoded and embedded without
+                    // quotes in the tramites field.
+                    string arrayTramites = Uri.EscapeDataString(JsonConvert.SerializeObject(tramitesArray));
 
                     //realizar la consulta
                     string strUrl = utils.Globales.GBLstrUrlWebservice + "{" +

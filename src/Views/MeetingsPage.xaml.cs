@@ -236,8 +236,9 @@ namespace Applicacion.Views
             var cve_tramite = (string)tramite.SelectedItem.GetType().GetProperty("id_cita_tipo_tramite").GetValue(tramite.SelectedItem);
             var desc_tramite = (string)tramite.SelectedItem.GetType().GetProperty("descripcion").GetValue(tramite.SelectedItem);
 
-            var cve_materia = (string)materia.SelectedItem.GetType().GetProperty("id_cita_materia").GetValue(materia.SelectedItem);
-            var desc_materia = (string)materia.SelectedItem.GetType().GetProperty("descripcion").GetValue(materia.SelectedItem);
+            // With no subject chosen (none is needed without a case file) both are null.
+            var cve_materia = (string)materia.SelectedItem?.GetType().GetProperty("id_cita_materia").GetValue(materia.SelectedItem);
+            var desc_materia = (string)materia.SelectedItem?.GetType().GetProperty("descripcion").GetValue(materia.SelectedItem);
 
             ((MeetingsViewModel)this.BindingContext).agregarTramite(cve_tramite, necesitaExp, desc_tramite, numero.Text, anio.Text, cve_materia, desc_materia);
 
@@ -426,7 +427,7 @@ namespace Applicacion.Views
                 if (tramitesArray.Length > 0)
                 {
                     numero_tramites = tramitesArray.Length.ToString();
-                    arrayTramites = JsonConvert.SerializeObject(tramitesArray);
+                    arrayTramites = HttpUtility.UrlEncode(JsonConvert.SerializeObject(tramitesArray));
                 }
 
                 var condicion_reg = HttpUtility.UrlEncode(condicion.Text.Replace('\"', '\''));

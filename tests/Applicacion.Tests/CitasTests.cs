@@ -133,6 +133,10 @@ namespace Applicacion.Tests
         public void UnTramiteRepetidoSeRechazaYElMenosLoQuita()
         {
             var t = PasoUno();
+            // Before an office is chosen there are no subjects; a procedure without a case file is still added.
+            Agregar(t, Orientacion);
+            Assert.Equal(new[] { Orientacion }, Filas(t));
+            t.Pulsar("-");
             t.Elegir(t.Control<Picker>("claveJuzgado"), "Juzgado Primero Civil");
             Agregar(t, Consulta, "42");
             Agregar(t, Consulta, "42");
