@@ -23,9 +23,10 @@ namespace Applicacion.Views
         }
         private void Current_OnNotificationReceived(object source, Plugin.FirebasePushNotification.FirebasePushNotificationDataEventArgs e)
         {
-            // Throws KeyNotFoundException when the payload has no "myData" key. The alert task is
-            // not awaited, so the handler returns before the user dismisses it.
-            this.DisplayAlert("Notification", "Data: " + e.Data["myData"], "OK");
+            // A payload without a "myData" key shows nothing. The alert task is not awaited, so the
+            // handler returns before the user dismisses it.
+            if (e.Data.ContainsKey("myData"))
+                this.DisplayAlert("Notification", "Data: " + e.Data["myData"], "OK");
         }
         private async void TapAgora_Tapped(object sender, EventArgs e)
         {

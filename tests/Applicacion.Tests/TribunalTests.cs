@@ -267,6 +267,8 @@ namespace Applicacion.Tests
                 var telefono = movil.Nuevo();
                 telefono.EnUI(() => CrossFirebasePushNotification.Current.DeliverNotification(new Dictionary<string, object> { ["myData"] = "Audiencia el lunes" }));
                 Assert.Equal(("Notification", "Data: Audiencia el lunes"), (telefono.UltimoDialogo.Titulo, telefono.UltimoDialogo.Mensaje));
+                telefono.EnUI(() => CrossFirebasePushNotification.Current.DeliverNotification(new Dictionary<string, object> { ["body"] = "Sin datos" }));
+                Assert.Single(telefono.Dialogos);
             }
             finally
             {
