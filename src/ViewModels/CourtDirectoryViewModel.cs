@@ -98,7 +98,7 @@ namespace Applicacion.ViewModels
                 Internet = false;
              
                 listaDependencias = new ObservableCollection<dataRestDependencias>();
-                apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\":\"dependencias\",\"accion\":\"consultaDependencias\",\"filtro\":\"" + filtro + "\"";
+                apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\":\"dependencias\",\"accion\":\"consultaDependencias\",\"filtro\":" + Uri.EscapeDataString(JsonConvert.ToString(filtro ?? ""));
                 apiUrl += dataJsonVisita;
                 apiUrl += "}";
 

@@ -84,7 +84,7 @@ namespace Applicacion.ViewModels
                 noticias = new ObservableCollection<dataRestNoticias>();
                 // Asks for page 1 with 10 items. The closing brace is added after parameters so
                 // that dataVisita sits inside the p object.
-                string uri = utils.Globales.GBLstrUrlWebservice + "{\"clase\":\"noticias\",\"accion\":\"consultaNoticias\",\"pagina\":\"1\",\"tamanio\":\"10\",\"filtro\":" + Uri.EscapeDataString(JsonConvert.ToString(filtro));
+                string uri = utils.Globales.GBLstrUrlWebservice + "{\"clase\":\"noticias\",\"accion\":\"consultaNoticias\",\"pagina\":\"1\",\"tamanio\":\"10\",\"filtro\":" + Uri.EscapeDataString(JsonConvert.ToString(filtro ?? ""));
                 uri += parameters;
                 uri += "}";
                 var content = await client.GetStringAsync(uri);

@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Applicacion.ViewModels;
@@ -35,7 +36,7 @@ namespace Applicacion.Views
                 {
                     Globales mtdGlobal = new Globales();
                     // Not awaited, so a failure in logging cannot reach this catch block.
-                    mtdGlobal.GBLRegistraVisitaAsync("5", "5", ",\"filtro\":\"" + filtroDependencia.Text + "\"");
+                    mtdGlobal.GBLRegistraVisitaAsync("5", "5", ",\"filtro\":" + Uri.EscapeDataString(JsonConvert.ToString(filtroDependencia.Text ?? "")));
                     return;
 
                 }

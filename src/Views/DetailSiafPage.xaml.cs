@@ -82,7 +82,7 @@ namespace Applicacion.Views
         {
             try
             {
-                Launcher.OpenAsync(new Uri((string) ((Button)sender).CommandParameter));
+                await Launcher.OpenAsync(new Uri((string) ((Button)sender).CommandParameter));
             } catch (Exception ex)
             {
                 await DisplayAlert("Error: ", ex.Message.ToString(), "Ok");

@@ -76,6 +76,10 @@ namespace Applicacion.Views
                                 foreach (var tab in Shell.Current.FindByName<FlyoutItem>("seccionTribunal").Items) await tab.Navigation.PopToRootAsync(false);
                                 await Shell.Current.GoToAsync("///tribunale/expediente");
                             }
+                            else
+                            {
+                                await Application.Current.MainPage.DisplayAlert("Alerta", "Usuario y/o contraseña inválidos", "OK"); //Advertencia
+                            }
                         }
                         else
                         {
