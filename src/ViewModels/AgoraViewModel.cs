@@ -79,7 +79,7 @@ namespace Applicacion.ViewModels
             // the payload.
             jsonVisita = jsonVisita + "\"identificador\":\"" + App.id + "\",";
             jsonVisita = jsonVisita + "\"fabricante\":\"" + DeviceInfo.Manufacturer + "\",";
-            jsonVisita = jsonVisita + "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + ",";
+            jsonVisita = jsonVisita + "\"modelo\":" + utils.Globales.GBLValorJson(DeviceInfo.Model) + ",";
             jsonVisita = jsonVisita + "\"plataforma\":\"" + DeviceInfo.Platform.ToString() + "\",";
             jsonVisita = jsonVisita + "\"version\":\"" + DeviceInfo.VersionString + "\"";
             jsonVisita += "}";
@@ -217,7 +217,7 @@ namespace Applicacion.ViewModels
             string jsonVisita = ",\"dataVisita\":{";
             jsonVisita = jsonVisita + "\"identificador\":\"" + App.id + "\",";
             jsonVisita = jsonVisita + "\"fabricante\":\"" + DeviceInfo.Manufacturer + "\",";
-            jsonVisita = jsonVisita + "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + ",";
+            jsonVisita = jsonVisita + "\"modelo\":" + utils.Globales.GBLValorJson(DeviceInfo.Model) + ",";
             jsonVisita = jsonVisita + "\"plataforma\":\"" + DeviceInfo.Platform.ToString() + "\",";
             jsonVisita = jsonVisita + "\"version\":\"" + DeviceInfo.VersionString + "\"";
             jsonVisita += "}";

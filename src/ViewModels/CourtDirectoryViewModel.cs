@@ -79,7 +79,7 @@ namespace Applicacion.ViewModels
             string dataJsonVisita = ",\"dataVisita\":{";
             dataJsonVisita += "\"identificador\":\"" + App.id + "\",";
             dataJsonVisita += "\"fabricante\":\"" + DeviceInfo.Manufacturer + "\",";
-            dataJsonVisita += "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + ",";
+            dataJsonVisita += "\"modelo\":" + utils.Globales.GBLValorJson(DeviceInfo.Model) + ",";
             dataJsonVisita += "\"plataforma\":\"" + DeviceInfo.Platform.ToString() + "\",";
             dataJsonVisita += "\"version\":\"" + DeviceInfo.VersionString + "\"";
             dataJsonVisita += "}";
@@ -98,7 +98,7 @@ namespace Applicacion.ViewModels
                 Internet = false;
              
                 listaDependencias = new ObservableCollection<dataRestDependencias>();
-                apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\":\"dependencias\",\"accion\":\"consultaDependencias\",\"filtro\":" + Uri.EscapeDataString(JsonConvert.ToString(filtro ?? ""));
+                apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\":\"dependencias\",\"accion\":\"consultaDependencias\",\"filtro\":" + utils.Globales.GBLValorJson(filtro);
                 apiUrl += dataJsonVisita;
                 apiUrl += "}";
 

@@ -77,7 +77,7 @@ namespace Applicacion.ViewModels
             string dataJsonVisita = ",\"dataVisita\":{";
             dataJsonVisita += "\"identificador\":\"" + App.id + "\",";
             dataJsonVisita += "\"fabricante\":\"" + DeviceInfo.Manufacturer + "\",";
-            dataJsonVisita += "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + ",";
+            dataJsonVisita += "\"modelo\":" + utils.Globales.GBLValorJson(DeviceInfo.Model) + ",";
             dataJsonVisita += "\"plataforma\":\"" + DeviceInfo.Platform.ToString() + "\",";
             dataJsonVisita += "\"version\":\"" + DeviceInfo.VersionString + "\"";
             dataJsonVisita += "}";

@@ -194,7 +194,7 @@ namespace Applicacion.ViewModels
                     nombreUsuario = Xamarin.Forms.Application.Current.Properties["nombreUsuario"].ToString();
                 }
 
-                var apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeDocumentoGestionAutorizada_isirce\",\"idArchivo\":\"" + Actuacion.idArchivo + "\",\"ClaveDependencia\":\"" + claveDependenica + "\",\"UsuarioSistema\":" + Uri.EscapeDataString(JsonConvert.ToString(nombreUsuario));
+                var apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeDocumentoGestionAutorizada_isirce\",\"idArchivo\":\"" + Actuacion.idArchivo + "\",\"ClaveDependencia\":\"" + claveDependenica + "\",\"UsuarioSistema\":" + utils.Globales.GBLValorJson(nombreUsuario);
                 apiUrl += "}";
 
                 var content = await client.GetStringAsync(apiUrl);

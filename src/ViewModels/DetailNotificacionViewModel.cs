@@ -127,7 +127,7 @@ namespace Applicacion.ViewModels
             string datosVisita = @",""dataVisita"":{";
             datosVisita += @"""identificador"":""" + App.id + @""",";
             datosVisita += @"""fabricante"":""" + DeviceInfo.Manufacturer + @""",";
-            datosVisita += @"""modelo"":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + @",";
+            datosVisita += @"""modelo"":" + utils.Globales.GBLValorJson(DeviceInfo.Model) + @",";
             datosVisita += @"""plataforma"":""" + DeviceInfo.Platform.ToString() + @""",";
             datosVisita += @"""version"":""" + DeviceInfo.VersionString + @"""";
 			datosVisita += @"}";
@@ -155,7 +155,7 @@ namespace Applicacion.ViewModels
                 // The p parameter is JSON whose values are escaped for it and for the URL;
                 // datosVisita opens with a comma and the closing brace is added after it, so this
                 // order must stay.
-                string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"":""notificaciones"",""accion"":""traeNotificacion"",""correo"":" + Uri.EscapeDataString(JsonConvert.ToString(usuario)) + @",""idcedula"":" + Uri.EscapeDataString(JsonConvert.ToString(idcedula));
+                string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"":""notificaciones"",""accion"":""traeNotificacion"",""correo"":" + utils.Globales.GBLValorJson(usuario) + @",""idcedula"":" + utils.Globales.GBLValorJson(idcedula);
                 url += datosVisita;
                 url += @"}";
                 var content = await client.GetStringAsync(url);
@@ -221,7 +221,7 @@ namespace Applicacion.ViewModels
             string datosVisita = @",""dataVisita"":{";
             datosVisita += @"""identificador"":""" + App.id + @""",";
             datosVisita += @"""fabricante"":""" + DeviceInfo.Manufacturer + @""",";
-            datosVisita += @"""modelo"":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + @",";
+            datosVisita += @"""modelo"":" + utils.Globales.GBLValorJson(DeviceInfo.Model) + @",";
             datosVisita += @"""plataforma"":""" + DeviceInfo.Platform.ToString() + @""",";
             datosVisita += @"""version"":""" + DeviceInfo.VersionString + @"""";
 			datosVisita += @"}";
@@ -241,7 +241,7 @@ namespace Applicacion.ViewModels
                 {
                     usuario = Application.Current.Properties["correo"].ToString();
                 }
-                string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"":""notificaciones"",""accion"":""traeDoctoNotificacion"",""correo"":" + Uri.EscapeDataString(JsonConvert.ToString(usuario)) + @",""idcedula"":" + Uri.EscapeDataString(JsonConvert.ToString(DoctoNotif.idCedula)) + @",""idarchivo"":" + Uri.EscapeDataString(JsonConvert.ToString(DoctoNotif.idArchivo));
+                string url = utils.Globales.GBLstrUrlWebservice + @"{""clase"":""notificaciones"",""accion"":""traeDoctoNotificacion"",""correo"":" + utils.Globales.GBLValorJson(usuario) + @",""idcedula"":" + utils.Globales.GBLValorJson(DoctoNotif.idCedula) + @",""idarchivo"":" + utils.Globales.GBLValorJson(DoctoNotif.idArchivo);
                 url += datosVisita;
                 url += @"}";
                 var content = await client.GetStringAsync(url);

@@ -118,7 +118,7 @@ namespace Applicacion.ViewModels
             string datosVisita = @",""dataVisita"":{";
             datosVisita += @"""identificador"":""" + App.id + @""",";
             datosVisita += @"""fabricante"":""" + DeviceInfo.Manufacturer + @""",";
-            datosVisita += @"""modelo"":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + @",";
+            datosVisita += @"""modelo"":" + utils.Globales.GBLValorJson(DeviceInfo.Model) + @",";
             datosVisita += @"""plataforma"":""" + DeviceInfo.Platform.ToString() + @""",";
             datosVisita += @"""version"":""" + DeviceInfo.VersionString + @"""";
 			datosVisita += @"}";

@@ -213,7 +213,7 @@ namespace Applicacion.ViewModels
 
                 // Values are escaped for the JSON and for the URL, so a quote, plus sign or
                 // ampersand in the email or user name travels as it is.
-                String strUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeDependenciasAutorizadas_isirce\",\"CorreoElectronico\":" + Uri.EscapeDataString(JsonConvert.ToString(correo)) + ",\"UsuarioSistema\":" + Uri.EscapeDataString(JsonConvert.ToString(nombreUsuario));
+                String strUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeDependenciasAutorizadas_isirce\",\"CorreoElectronico\":" + utils.Globales.GBLValorJson(correo) + ",\"UsuarioSistema\":" + utils.Globales.GBLValorJson(nombreUsuario);
                 strUrl += "}";
 
                 dependenciasAutorizadas = new ObservableCollection<dataRestTribunalJuzgados>();

@@ -68,7 +68,7 @@ namespace Applicacion.ViewModels
             string dataVisita = ",\"dataVisita\":{";
             dataVisita += "\"identificador\":\"" + App.id + "\",";
             dataVisita += "\"fabricante\":\"" + Xamarin.Essentials.DeviceInfo.Manufacturer + "\",";
-            dataVisita += "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(Xamarin.Essentials.DeviceInfo.Model)) + ",";
+            dataVisita += "\"modelo\":" + utils.Globales.GBLValorJson(Xamarin.Essentials.DeviceInfo.Model) + ",";
             dataVisita += "\"plataforma\":\"" + Xamarin.Essentials.DeviceInfo.Platform.ToString() + "\",";
             dataVisita += "\"version\":\"" + Xamarin.Essentials.DeviceInfo.VersionString + "\"";
             dataVisita += "}";

@@ -364,7 +364,7 @@ namespace Applicacion.ViewModels
             string dataVisitante = ",\"dataVisita\":{";
             dataVisitante = dataVisitante + "\"identificador\":\"" + App.id + "\",";
             dataVisitante = dataVisitante + "\"fabricante\":\"" + DeviceInfo.Manufacturer + "\",";
-            dataVisitante = dataVisitante + "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(DeviceInfo.Model)) + ",";
+            dataVisitante = dataVisitante + "\"modelo\":" + utils.Globales.GBLValorJson(DeviceInfo.Model) + ",";
             dataVisitante = dataVisitante + "\"plataforma\":\"" + DeviceInfo.Platform.ToString() + "\",";
             dataVisitante = dataVisitante + "\"version\":\"" + DeviceInfo.VersionString + "\"";
             dataVisitante += "}";

@@ -127,7 +127,7 @@ namespace Applicacion.ViewModels
             string dataVisitante = ",\"dataVisita\":{";
             dataVisitante = dataVisitante + "\"identificador\":\"" + App.id + "\",";
             dataVisitante = dataVisitante + "\"fabricante\":\"" + Xamarin.Essentials.DeviceInfo.Manufacturer + "\",";
-            dataVisitante = dataVisitante + "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(Xamarin.Essentials.DeviceInfo.Model)) + ",";
+            dataVisitante = dataVisitante + "\"modelo\":" + utils.Globales.GBLValorJson(Xamarin.Essentials.DeviceInfo.Model) + ",";
             dataVisitante = dataVisitante + "\"plataforma\":\"" + Xamarin.Essentials.DeviceInfo.Platform.ToString() + "\",";
             dataVisitante = dataVisitante + "\"version\":\"" + Xamarin.Essentials.DeviceInfo.VersionString + "\"";
             dataVisitante += "}";
@@ -175,7 +175,7 @@ namespace Applicacion.ViewModels
                     string strUrl = utils.Globales.GBLstrUrlWebservice + "{" +
                     "\"clase\":\"notificaciones\"," +
                     "\"accion\":\"consultaNotificaciones\"," +
-                    "\"correo\":" + Uri.EscapeDataString(JsonConvert.ToString(correo)) + "," +
+                    "\"correo\":" + utils.Globales.GBLValorJson(correo) + "," +
                     "\"tipo\":\"" + tipo + "\"";
                     strUrl += dataVisitante;
                     strUrl += "}";

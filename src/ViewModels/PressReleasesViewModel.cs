@@ -62,7 +62,7 @@ namespace Applicacion.ViewModels
             string parameters = ",\"dataVisita\":{";
             parameters += "\"identificador\":\"" + App.id + "\",";
             parameters += "\"fabricante\":\"" + Xamarin.Essentials.DeviceInfo.Manufacturer + "\",";
-            parameters += "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(Xamarin.Essentials.DeviceInfo.Model)) + ",";
+            parameters += "\"modelo\":" + utils.Globales.GBLValorJson(Xamarin.Essentials.DeviceInfo.Model) + ",";
             parameters += "\"plataforma\":\"" + Xamarin.Essentials.DeviceInfo.Platform.ToString() + "\",";
             parameters += "\"version\":\"" + Xamarin.Essentials.DeviceInfo.VersionString + "\"";
             parameters += "}";
@@ -84,7 +84,7 @@ namespace Applicacion.ViewModels
                 noticias = new ObservableCollection<dataRestNoticias>();
                 // Asks for page 1 with 10 items. The closing brace is added after parameters so
                 // that dataVisita sits inside the p object.
-                string uri = utils.Globales.GBLstrUrlWebservice + "{\"clase\":\"noticias\",\"accion\":\"consultaNoticias\",\"pagina\":\"1\",\"tamanio\":\"10\",\"filtro\":" + Uri.EscapeDataString(JsonConvert.ToString(filtro ?? ""));
+                string uri = utils.Globales.GBLstrUrlWebservice + "{\"clase\":\"noticias\",\"accion\":\"consultaNoticias\",\"pagina\":\"1\",\"tamanio\":\"10\",\"filtro\":" + utils.Globales.GBLValorJson(filtro);
                 uri += parameters;
                 uri += "}";
                 var content = await client.GetStringAsync(uri);

@@ -59,7 +59,7 @@ namespace Applicacion.ViewModels
             string parameters = ",\"dataVisita\":{";
             parameters += "\"identificador\":\"" + App.id + "\",";
             parameters += "\"fabricante\":\"" + Xamarin.Essentials.DeviceInfo.Manufacturer + "\",";
-            parameters += "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(Xamarin.Essentials.DeviceInfo.Model)) + ",";
+            parameters += "\"modelo\":" + utils.Globales.GBLValorJson(Xamarin.Essentials.DeviceInfo.Model) + ",";
             parameters += "\"plataforma\":\"" + Xamarin.Essentials.DeviceInfo.Platform.ToString() + "\",";
             parameters += "\"version\":\"" + Xamarin.Essentials.DeviceInfo.VersionString + "\"";
             parameters += "}";

@@ -57,7 +57,7 @@ namespace Applicacion.Views
             string campos = ",\"dataVisita\":{";
             campos += "\"identificador\":\"" + App.id + "\",";
             campos += "\"fabricante\":\"" + Xamarin.Essentials.DeviceInfo.Manufacturer + "\",";
-            campos += "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(Xamarin.Essentials.DeviceInfo.Model)) + ",";
+            campos += "\"modelo\":" + utils.Globales.GBLValorJson(Xamarin.Essentials.DeviceInfo.Model) + ",";
             campos += "\"plataforma\":\"" + Xamarin.Essentials.DeviceInfo.Platform.ToString() + "\",";
             campos += "\"version\":\"" + Xamarin.Essentials.DeviceInfo.VersionString + "\"";
             campos += "}";

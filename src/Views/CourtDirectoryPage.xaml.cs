@@ -1,5 +1,4 @@
 using System;
-using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Applicacion.ViewModels;
@@ -36,7 +35,7 @@ namespace Applicacion.Views
                 {
                     Globales mtdGlobal = new Globales();
                     // Not awaited, so a failure in logging cannot reach this catch block.
-                    mtdGlobal.GBLRegistraVisitaAsync("5", "5", ",\"filtro\":" + Uri.EscapeDataString(JsonConvert.ToString(filtroDependencia.Text ?? "")));
+                    mtdGlobal.GBLRegistraVisitaAsync("5", "5", ",\"filtro\":" + utils.Globales.GBLValorJson(filtroDependencia.Text));
                     return;
 
                 }

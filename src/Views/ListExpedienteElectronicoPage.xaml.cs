@@ -98,7 +98,7 @@ namespace Applicacion.Views
                 // The query string carries a JSON object built by concatenation; id and
                 // ClaveDependencia go in unescaped, name escaped for the JSON and the URL. An
                 // empty name is sent when no "nombreUsuario" property is stored.
-                var uri = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeHistorialGestionAutorizada_isirce\",\"idGestion\":\"" + itemSelectedData.id + "\",\"ClaveDependencia\":\"" +ClaveDependencia+ "\",\"UsuarioSistema\":" + Uri.EscapeDataString(JsonConvert.ToString(name));
+                var uri = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeHistorialGestionAutorizada_isirce\",\"idGestion\":\"" + itemSelectedData.id + "\",\"ClaveDependencia\":\"" +ClaveDependencia+ "\",\"UsuarioSistema\":" + utils.Globales.GBLValorJson(name);
 
                 // Closes the JSON object opened in the "p" parameter; without it the service
                 // receives an unterminated object.

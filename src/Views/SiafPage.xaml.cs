@@ -56,7 +56,7 @@ namespace Applicacion.Views
             }
 
             Globales conf = new Globales();
-            conf.GBLRegistraVisitaAsync("7", "7", ",\"clave\":" + Uri.EscapeDataString(JsonConvert.ToString(txtCodigoSiaf.Text)));
+            conf.GBLRegistraVisitaAsync("7", "7", ",\"clave\":" + utils.Globales.GBLValorJson(txtCodigoSiaf.Text));
             // A stored key of exactly 17 characters is queried again each time the page appears,
             // so returning to the page goes straight back to the balances screen.
             if (txtCodigoSiaf.Text.Length == longCodigo)
@@ -117,7 +117,7 @@ namespace Applicacion.Views
                 bool verSaldos = false;
                 dataRestFondoMixto selectedItem = (dataRestFondoMixto)fondoAux.SelectedItem;
                 ((ViewModels.SiafViewModel)BindingContext).IsBusy = true;
-                string url = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"siaf\",\"accion\":\"validaSiaf\",\"clave\":" + Uri.EscapeDataString(JsonConvert.ToString(clave));
+                string url = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"siaf\",\"accion\":\"validaSiaf\",\"clave\":" + utils.Globales.GBLValorJson(clave);
                 url += ",\"idfondo\":\"" + selectedItem.idFondoMixto + "\"";
                 url += ",\"all\":\"0\"";
                 string tokenFPN = Preferences.Get("tokenFPN", "");

@@ -20,6 +20,12 @@ public class Globales
         /// </summary>
         public static string GBLstrUrlWebservice = "https://services.example/mobile/rest/?u=API_USER_PLACEHOLDER&p=";
 
+        /// <summary>
+        /// A text as a JSON string value, escaped for the p parameter of the URL; null goes as an
+        /// empty string.
+        /// </summary>
+        public static string GBLValorJson(string valor) => Uri.EscapeDataString(JsonConvert.ToString(valor ?? ""));
+
         public Globales() {
             HttpClientHandler handler = new HttpClientHandler();
             client = new HttpClient(handler);
@@ -52,7 +58,7 @@ public class Globales
             string parameters = ",\"dataVisita\":{";
             parameters += "\"identificador\":\"" + App.id + "\",";
             parameters += "\"fabricante\":\"" + Xamarin.Essentials.DeviceInfo.Manufacturer + "\",";
-            parameters += "\"modelo\":" + Uri.EscapeDataString(JsonConvert.ToString(Xamarin.Essentials.DeviceInfo.Model)) + ",";
+            parameters += "\"modelo\":" + GBLValorJson(Xamarin.Essentials.DeviceInfo.Model) + ",";
             parameters += "\"plataforma\":\"" + Xamarin.Essentials.DeviceInfo.Platform.ToString() + "\",";
             parameters += "\"version\":\"" + Xamarin.Essentials.DeviceInfo.VersionString + "\",";
             parameters += "\"seccion_id\":\"" + seccion_id + "\",";
