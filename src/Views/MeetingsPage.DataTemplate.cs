@@ -24,19 +24,19 @@ namespace Applicacion.Views
                 var order = new Grid();
                 // The caption column sizes to the widest bold caption, and the value column takes
                 // the remaining width.
-                order.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("auto") });
-                order.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
+                order.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                order.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
                 // Six auto rows are defined but row 2 gets no child, so it takes no height. Fecha,
                 // Hora and the buttons still sit at indexes 3, 4 and 5, so removing a row shifts
                 // them.
-                order.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("auto") });
-                order.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("auto") });
-                order.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("auto") });
-                order.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("auto") });
-                order.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("auto") });
-                order.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("auto") });
+                order.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                order.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                order.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                order.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                order.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                order.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
-                var nombreLbl = new Label { Text = "Trámite:", FontAttributes = (FontAttributes)new FontAttributesConverter().ConvertFromInvariantString("Bold"), FontSize = OnIdiom(16d, 32d, -1d) };
+                var nombreLbl = new Label { Text = "Trámite:", FontAttributes = FontAttributes.Bold, FontSize = OnIdiom(16d, 32d, -1d) };
                 Grid.SetRow(nombreLbl, 0);
                 Grid.SetColumn(nombreLbl, 0);
                 order.Children.Add(nombreLbl);
@@ -48,7 +48,7 @@ namespace Applicacion.Views
                 nombre.SetBinding(Label.TextProperty, new Binding("tramite"));
                 order.Children.Add(nombre);
 
-                var dependenciaLbl = new Label { Text = "Dependencia:", FontAttributes = (FontAttributes)new FontAttributesConverter().ConvertFromInvariantString("Bold"), FontSize = OnIdiom(16d, 32d, -1d) };
+                var dependenciaLbl = new Label { Text = "Dependencia:", FontAttributes = FontAttributes.Bold, FontSize = OnIdiom(16d, 32d, -1d) };
                 Grid.SetRow(dependenciaLbl, 1);
                 Grid.SetColumn(dependenciaLbl, 0);
                 order.Children.Add(dependenciaLbl);
@@ -58,7 +58,7 @@ namespace Applicacion.Views
                 dependencia.SetBinding(Label.TextProperty, new Binding("adscripcion"));
                 order.Children.Add(dependencia);
 
-                var fechaLbl = new Label { Text = "Fecha:", FontAttributes = (FontAttributes)new FontAttributesConverter().ConvertFromInvariantString("Bold"), FontSize = OnIdiom(16d, 32d, -1d) };
+                var fechaLbl = new Label { Text = "Fecha:", FontAttributes = FontAttributes.Bold, FontSize = OnIdiom(16d, 32d, -1d) };
                 Grid.SetRow(fechaLbl, 3);
                 Grid.SetColumn(fechaLbl, 0);
                 order.Children.Add(fechaLbl);
@@ -68,7 +68,7 @@ namespace Applicacion.Views
                 fecha.SetBinding(Label.TextProperty, new Binding("fecha"));
                 order.Children.Add(fecha);
 
-                var horaLbl = new Label { Text = "Hora", FontAttributes = (FontAttributes)new FontAttributesConverter().ConvertFromInvariantString("Bold"), FontSize = OnIdiom(16d, 32d, -1d) };
+                var horaLbl = new Label { Text = "Hora", FontAttributes = FontAttributes.Bold, FontSize = OnIdiom(16d, 32d, -1d) };
                 Grid.SetRow(horaLbl, 4);
                 Grid.SetColumn(horaLbl, 0);
                 order.Children.Add(horaLbl);
@@ -119,7 +119,7 @@ namespace Applicacion.Views
                     HeightRequest = OnIdiom(35d, 65d, -1d),
                     FontSize = OnIdiom(12d, 20d, -1d),
                     HorizontalOptions = LayoutOptions.EndAndExpand,
-                    FontAttributes = (FontAttributes)new FontAttributesConverter().ConvertFromInvariantString("Bold")
+                    FontAttributes = FontAttributes.Bold
                 };
                 // Same pattern as the cancel button. The item's ruta_acuse goes to the list-level
                 // descargarAcuse command.
