@@ -80,9 +80,6 @@ namespace Applicacion.Views
                 //URL de consulta al servicio
                 string url = utils.Globales.GBLstrUrlWebservice +
                     "{\"clase\":\"acerca\",\"accion\":\"consultaAcerca\"" + campos + "}";
-                //Lista de datos Acerca
-                var accs = new List<resultRestAcerca>();
-
                 var response = await client.GetStringAsync(url);
                 resultRestAcerca resultAcerca = JsonConvert.DeserializeObject<resultRestAcerca>(response);
             

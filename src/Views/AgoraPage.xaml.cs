@@ -44,13 +44,11 @@ namespace Applicacion.Views
                 var juzgado = (dataRestAgoraJuzgados)claveJuzgado.SelectedItem;
                 // Matches the DatePicker's dd/MM/yyyy display format.
                 string fecha = fechaConsulta.Date.ToString("dd/MM/yyyy");
-
-                dataRestAgoraJuzgados materia = juzgado;
                 Button b = (Button)sender;
                 // Disabled while the detail page is pushed so repeated taps cannot open it twice;
                 // re-enabled once navigation completes.
                 b.IsEnabled = false;
-                await Navigation.PushAsync(new DetailAgoraPage(materia,fecha));
+                await Navigation.PushAsync(new DetailAgoraPage(juzgado,fecha));
 
                 b.IsEnabled = true;
             }

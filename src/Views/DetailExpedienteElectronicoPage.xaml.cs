@@ -35,8 +35,6 @@ namespace Applicacion.Views
         /// </summary>
         private void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var selected = e.Item;
-
             ((ListView)sender).SelectedItem = null;
         }
 

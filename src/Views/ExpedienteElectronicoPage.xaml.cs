@@ -133,7 +133,7 @@ namespace Applicacion.Views
                         { "clase", "tribunal" },
                         { "accion", "traeGestionesAutorizadas_isirce" },
                         { "CorreoElectronico", email },
-                        { "ClaveDependencia", Convert.ToString(selectedDependencia.claveDependencia) ?? "" },
+                        { "ClaveDependencia", selectedDependencia.claveDependencia ?? "" },
                         { "Numero", noGestion.Text ?? "" },
                         { "Anio", anioGestion.Text ?? "" },
                         { "UsuarioSistema", nombreUsuario }

@@ -20,8 +20,7 @@ namespace Applicacion.Views
             // screen gives 320-wide cards.
             Ancho = (int)(App.ScreenWidth * 0.8);
             AltoImagen = (int)(App.ScreenHeight * 0.26);
-            string palabra = "";
-            BindingContext = new PressReleasesViewModel(palabra);
+            BindingContext = new PressReleasesViewModel("");
         }
 
         protected override void OnAppearing()
