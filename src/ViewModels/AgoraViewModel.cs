@@ -86,10 +86,10 @@ namespace Applicacion.ViewModels
 
             try
             {
-                var ValidarInternet = new Applicacion.utils.Globales();
-                var Internet = ValidarInternet.ValidarInternet();
+                var globales = new Applicacion.utils.Globales();
+                var TengoInternet = globales.ValidarInternet();
 
-                if (!Internet)
+                if (!TengoInternet)
                 {
                     IsBusy = false;
                     // Flag set to true here signals the view that the device is offline.
@@ -154,10 +154,10 @@ namespace Applicacion.ViewModels
 
             try
             {
-                var ValidarInternet = new Applicacion.utils.Globales();
-                var Internet = ValidarInternet.ValidarInternet();
+                var globales = new Applicacion.utils.Globales();
+                var TengoInternet = globales.ValidarInternet();
 
-                if (!Internet)
+                if (!TengoInternet)
                 {
                     IsBusy = false;
                     this.Internet = true;
@@ -224,10 +224,10 @@ namespace Applicacion.ViewModels
 
             try
             {
-                var ValidarInternet = new Applicacion.utils.Globales();
-                var Internet = ValidarInternet.ValidarInternet();
+                var globales = new Applicacion.utils.Globales();
+                var TengoInternet = globales.ValidarInternet();
 
-                if (!Internet)
+                if (!TengoInternet)
                 {
                     IsBusy = false;
                     this.Internet = true;

@@ -76,7 +76,6 @@ namespace Applicacion.ViewModels
         {
             try
             {
-                var Globales = new utils.Globales();
 
                 string ulrAddress = utils.Globales.GBLstrUrlWebservice +
                                          "{\"clase\": \"avisos\"" +

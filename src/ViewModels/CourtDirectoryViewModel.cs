@@ -105,10 +105,10 @@ namespace Applicacion.ViewModels
 
 
                 var content = await client.GetStringAsync(apiUrl);
-                var tripResponseList = JsonConvert.DeserializeObject<resultRestDependencias>(content);
-                if (tripResponseList.status == "success")
+                var result = JsonConvert.DeserializeObject<resultRestDependencias>(content);
+                if (result.status == "success")
                 {
-                    foreach (var Adscripcion in tripResponseList.data)
+                    foreach (var Adscripcion in result.data)
                     {
                         listaDependencias.Add(new dataRestDependencias
                         {
@@ -126,7 +126,7 @@ namespace Applicacion.ViewModels
                 }
                 else
                 {
-                    await Application.Current.MainPage.DisplayAlert("Alerta", tripResponseList.msg, "OK");
+                    await Application.Current.MainPage.DisplayAlert("Alerta", result.msg, "OK");
                 }
                 IsBusy = false;
             }

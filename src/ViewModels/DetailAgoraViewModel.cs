@@ -96,10 +96,10 @@ namespace Applicacion.ViewModels
                 apiUrl += "}";
                 listAgora = new ObservableCollection<dataRestAgora>();
                 var content = await client.GetStringAsync(apiUrl);
-                var tripResponseList = JsonConvert.DeserializeObject<resultRestAgora>(content);
-                if (tripResponseList.status == "success")
+                var result = JsonConvert.DeserializeObject<resultRestAgora>(content);
+                if (result.status == "success")
                 {
-                    foreach (var Agora in tripResponseList.data)
+                    foreach (var Agora in result.data)
                     {
                         listAgora.Add(new dataRestAgora
                         {

@@ -198,10 +198,10 @@ namespace Applicacion.ViewModels
                 apiUrl += "}";
 
                 var content = await client.GetStringAsync(apiUrl);
-                var tripResponseList = JsonConvert.DeserializeObject<resultRestTribunalDocuemntoPDF>(content);
-                if (tripResponseList.status == "true")
+                var result = JsonConvert.DeserializeObject<resultRestTribunalDocuemntoPDF>(content);
+                if (result.status == "true")
                 {
-                    var bytes = System.Convert.FromBase64String(tripResponseList.Archivo);
+                    var bytes = System.Convert.FromBase64String(result.Archivo);
                     sourceStream = new MemoryStream(bytes);
                 }
                 else

@@ -134,8 +134,8 @@ namespace Applicacion.ViewModels
             this.IsBusy = true;
             try
             {
-                Applicacion.utils.Globales objGlDialogBox = new Globales();
-                if (!objGlDialogBox.ValidarInternet())
+                Applicacion.utils.Globales globales = new Globales();
+                if (!globales.ValidarInternet())
                 {
                     this.IsBusy = false;
                     // Internet is true when there is no connection. The flag means "show the
@@ -187,8 +187,8 @@ namespace Applicacion.ViewModels
             this.sinRegistros = false;
             try
             {
-                Applicacion.utils.Globales objGlDialogBox = new Globales();
-                if (!objGlDialogBox.ValidarInternet())
+                Applicacion.utils.Globales globales = new Globales();
+                if (!globales.ValidarInternet())
                 {
                     this.IsBusy = false;
                     this.Internet = true;
@@ -262,8 +262,8 @@ namespace Applicacion.ViewModels
             this.IsBusy = true;
             try
             {
-                Applicacion.utils.Globales objGlDialogBox = new Globales();
-                if (!objGlDialogBox.ValidarInternet())
+                Applicacion.utils.Globales globales = new Globales();
+                if (!globales.ValidarInternet())
                 {
                     this.IsBusy = false;
                     this.Internet = true;

@@ -70,7 +70,6 @@ namespace Applicacion.ViewModels
         {
             try
             {
-                Applicacion.utils.Globales objGlDialogBox = new Globales();
 
                 String strUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"avisos\",\"accion\":\"consultaAvisoPrivacidad\"";
                 strUrl += "}";

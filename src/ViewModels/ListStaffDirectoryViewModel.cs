@@ -75,9 +75,9 @@ namespace Applicacion.ViewModels
 
             try
             {
-                Applicacion.utils.Globales objGlDialogBox = new Globales();
+                Applicacion.utils.Globales globales = new Globales();
 
-                if (!objGlDialogBox.ValidarInternet())
+                if (!globales.ValidarInternet())
                 {
                     this.IsBusy = false;
                     this.Internet = true;

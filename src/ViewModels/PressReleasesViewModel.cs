@@ -93,15 +93,15 @@ namespace Applicacion.ViewModels
                 {
 
                     // Each item is copied field by field into a new instance before it is added.
-                    foreach (dataRestNoticias fondo in result.data)
+                    foreach (dataRestNoticias noticia in result.data)
                     {
                         noticias.Add(new dataRestNoticias
                         {
-                            id = fondo.id,
-                            titulo = fondo.titulo,
-                            img = fondo.img,
-                            texto = fondo.texto,
-                            fecha = fondo.fecha
+                            id = noticia.id,
+                            titulo = noticia.titulo,
+                            img = noticia.img,
+                            texto = noticia.texto,
+                            fecha = noticia.fecha
                         });
                     }
                 }
