@@ -25,7 +25,7 @@ namespace Applicacion.Customs
         /// <summary>
         /// Returns the shared id, which is an empty string until a constructor has found the key.
         /// </summary>
-        public String PrubeaId()
+        public String PruebaId()
         {
             return idUsuario;
         }

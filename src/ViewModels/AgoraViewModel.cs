@@ -103,17 +103,17 @@ namespace Applicacion.ViewModels
 
                 // The JSON payload goes in the query string unencoded; the closing brace is added
                 // after the device block.
-                string ulrAddress = utils.Globales.GBLstrUrlWebservice +
+                string urlAddress = utils.Globales.GBLstrUrlWebservice +
                                          "{\"clase\": \"agora\"" +
                                          ",\"accion\":\"consultaTiposDependencia\"";
-                ulrAddress += jsonVisita;
-                ulrAddress += "}";
+                urlAddress += jsonVisita;
+                urlAddress += "}";
 
                 // The new collection is created before the request, so a failure leaves it empty
                 // rather than holding stale entries.
                 tiposdep = new ObservableCollection<dataRestAgoraTiposDep>();
 
-                var data = await client.GetStringAsync(ulrAddress);
+                var data = await client.GetStringAsync(urlAddress);
                 resultRestAgoraTiposDep result = JsonConvert.DeserializeObject<resultRestAgoraTiposDep>(data);
 
                 // Any status other than "success" shows the server message; the list stays empty.
@@ -168,17 +168,17 @@ namespace Applicacion.ViewModels
                     this.Internet = false;
                 }
 
-                string ulrAddress = utils.Globales.GBLstrUrlWebservice +
+                string urlAddress = utils.Globales.GBLstrUrlWebservice +
                                         "{\"clase\": \"agora\"" +
                                          ",\"accion\":\"consultaAdscripcionesPorTipo\"" +
                                          ",\"tipo\":\"" + idTipoDependencia + "\"";
-                ulrAddress += "}";
+                urlAddress += "}";
 
                 // A new instance needs this notification for bindings to pick it up.
                 juzgados = new ObservableCollection<dataRestAgoraJuzgados>();
                 OnPropertyChanged("juzgados");
 
-                var data = await client.GetStringAsync(ulrAddress);
+                var data = await client.GetStringAsync(urlAddress);
                 resultRestAgoraJuzgados result = JsonConvert.DeserializeObject<resultRestAgoraJuzgados>(data);
 
                 if (result.status == "success")
@@ -238,17 +238,17 @@ namespace Applicacion.ViewModels
                     this.Internet = false;
                 }
 
-                string ulrAddress = utils.Globales.GBLstrUrlWebservice +
+                string urlAddress = utils.Globales.GBLstrUrlWebservice +
                                          "{\"clase\": \"agora\"" +
                                          ",\"accion\":\"consultaAdscripciones\"";
-                ulrAddress += jsonVisita;
-                ulrAddress += "}";
+                urlAddress += jsonVisita;
+                urlAddress += "}";
 
                 // Unlike cargandoJuzgadosPorTipo, no change notification follows, so bound views
                 // keep the previous collection.
                 juzgados = new ObservableCollection<dataRestAgoraJuzgados>();
 
-                var data = await client.GetStringAsync(ulrAddress);
+                var data = await client.GetStringAsync(urlAddress);
                 resultRestAgoraJuzgados result = JsonConvert.DeserializeObject<resultRestAgoraJuzgados>(data);
 
                 if (result.status == "success")

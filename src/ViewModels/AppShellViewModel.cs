@@ -77,12 +77,12 @@ namespace Applicacion.ViewModels
             try
             {
 
-                string ulrAddress = utils.Globales.GBLstrUrlWebservice +
+                string urlAddress = utils.Globales.GBLstrUrlWebservice +
                                          "{\"clase\": \"avisos\"" +
                                          ",\"accion\":\"consultaAvisoPrivacidad\"";
-                ulrAddress += "}";
+                urlAddress += "}";
 
-                var data = await client.GetStringAsync(ulrAddress);
+                var data = await client.GetStringAsync(urlAddress);
                 resultRestAvisoPrivacidad result = JsonConvert.DeserializeObject<resultRestAvisoPrivacidad>(data);
 
                 if (result.status == "success")

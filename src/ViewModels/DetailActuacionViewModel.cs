@@ -47,7 +47,7 @@ namespace Applicacion.ViewModels
             client = new HttpClient(handler);
         }
 
-        async void loguarse()
+        async void loguearse()
         {
             IsBusy = true;
             IsBusy = false;

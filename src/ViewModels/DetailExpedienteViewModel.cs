@@ -37,7 +37,7 @@ namespace Applicacion.ViewModels
         }
         public ObservableCollection<dataRestActuaciones> listActuaciones { get; set; }
         public dataRestExpedientes expediente;
-        public string claveDependenica;
+        public string claveDependencia;
 
         private readonly HttpClient client;
         bool _isBusy;
@@ -73,7 +73,7 @@ namespace Applicacion.ViewModels
             client = new HttpClient(handler);
             listActuaciones = new ObservableCollection<dataRestActuaciones>();
             expediente = expedienteSeleccionado;
-            claveDependenica = clave;
+            claveDependencia = clave;
 
             if (result.status == "success")
             {
@@ -194,7 +194,7 @@ namespace Applicacion.ViewModels
                     nombreUsuario = Xamarin.Forms.Application.Current.Properties["nombreUsuario"].ToString();
                 }
 
-                var apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeDocumentoGestionAutorizada_isirce\",\"idArchivo\":\"" + Actuacion.idArchivo + "\",\"ClaveDependencia\":\"" + claveDependenica + "\",\"UsuarioSistema\":" + utils.Globales.GBLValorJson(nombreUsuario);
+                var apiUrl = utils.Globales.GBLstrUrlWebservice + "{\"clase\": \"tribunal\",\"accion\":\"traeDocumentoGestionAutorizada_isirce\",\"idArchivo\":\"" + Actuacion.idArchivo + "\",\"ClaveDependencia\":\"" + claveDependencia + "\",\"UsuarioSistema\":" + utils.Globales.GBLValorJson(nombreUsuario);
                 apiUrl += "}";
 
                 var content = await client.GetStringAsync(apiUrl);
@@ -218,7 +218,7 @@ namespace Applicacion.ViewModels
                 await CrossXamarinFormsSaveOpenPDFPackage.Current.SaveAndView(Guid.NewGuid().ToString() + ".pdf", "application/pdf", sourceStream, PDFOpenContext.InApp); //This will display the PDF
         }
 
-        async void loguarse()
+        async void loguearse()
         {
             IsBusy = true;
             IsBusy = false;

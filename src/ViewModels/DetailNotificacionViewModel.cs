@@ -271,7 +271,7 @@ namespace Applicacion.ViewModels
         }
         #endregion
 
-        private async void loguarse()
+        private async void loguearse()
         {
             IsBusy = true;
 

@@ -326,7 +326,7 @@ namespace Applicacion.ViewModels
         async void buscarExpediente()
         {
         }
-        async void loguarse()
+        async void loguearse()
         {
             this.IsBusy = true;
             this.IsBusy = false;

@@ -124,7 +124,7 @@ namespace Applicacion.ViewModels
             }
         }
 
-        async void loguarse()
+        async void loguearse()
         {
             this.IsBusy = true;
             this.IsBusy = false;

@@ -53,7 +53,7 @@ namespace Applicacion.ViewModels
             client = new HttpClient(clientHandler);
         }
 
-        async void loguarse() {
+        async void loguearse() {
             this.IsBusy = true;
             this.IsBusy = false;
 

@@ -222,7 +222,7 @@ namespace Applicacion.ViewModels
         }
 
 
-        private async void loguarse()
+        private async void loguearse()
         {
             this.IsBusy = true;
             this.IsBusy = false;

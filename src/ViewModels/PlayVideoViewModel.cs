@@ -53,7 +53,7 @@ namespace Applicacion.ViewModels
 
 
 
-        private async void loguarse()
+        private async void loguearse()
         {
             this.IsBusy = true;
             this.IsBusy = false;

@@ -78,7 +78,7 @@ namespace Applicacion.ViewModels
         public SiafViewModel()
         {
             boolEscaner = false;
-            ButtonCommand = new Command(OnButtomCommand);
+            ButtonCommand = new Command(OnButtonCommand);
             HttpClientHandler handler = new HttpClientHandler();
 
             client = new HttpClient(handler);
@@ -138,7 +138,7 @@ namespace Applicacion.ViewModels
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        async void OnButtomCommand()
+        async void OnButtonCommand()
         {
             var status = PermissionStatus.Unknown;
 

@@ -54,7 +54,7 @@ namespace Applicacion.ViewModels
 
         }
 
-        async void loguarse()
+        async void loguearse()
         {
             IsBusy = true;
             IsBusy = false;
