@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using Browser = Xamarin.Essentials.Browser;
 
 namespace Applicacion.ViewModels
 {

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using System.Web;
-using Label = Xamarin.Forms.Label;
 using Applicacion.utils;
 using System.Text.RegularExpressions;
 using System.Timers;
