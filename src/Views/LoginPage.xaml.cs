@@ -63,23 +63,16 @@ namespace Applicacion.Views
                         var responseLogin = await client.GetStringAsync(contentLogin);
                         resultRestTribunalLogin oRestResultLogin = JsonConvert.DeserializeObject<resultRestTribunalLogin>(responseLogin);
 
-                        if (oRestResultLogin.status == "success")
+                        if (oRestResultLogin.status == "success" && oRestResultLogin.total > 0)
                         {
-                            if (oRestResultLogin.total > 0)
-                            {
-                                dataRestTribunalLogin dRestResultLogin = oRestResultLogin.data[0];
-                                Application.Current.Properties["IdUsuario"] = dRestResultLogin.usuario_id;
-                                Application.Current.Properties["correo"] = dRestResultLogin.correo;
-                                Application.Current.Properties["nombreUsuario"] = dRestResultLogin.nombre + " " + dRestResultLogin.primer_apellido + " " + dRestResultLogin.segundo_apellido;
-                                Application.Current.Properties["IsLoggedIn"] = true;
-                                await Application.Current.SavePropertiesAsync();
-                                foreach (var tab in Shell.Current.FindByName<FlyoutItem>("seccionTribunal").Items) await tab.Navigation.PopToRootAsync(false);
-                                await Shell.Current.GoToAsync("///tribunale/expediente");
-                            }
-                            else
-                            {
-                                await Application.Current.MainPage.DisplayAlert("Alerta", "Usuario y/o contraseña inválidos", "OK"); //Advertencia
-                            }
+                            dataRestTribunalLogin dRestResultLogin = oRestResultLogin.data[0];
+                            Application.Current.Properties["IdUsuario"] = dRestResultLogin.usuario_id;
+                            Application.Current.Properties["correo"] = dRestResultLogin.correo;
+                            Application.Current.Properties["nombreUsuario"] = dRestResultLogin.nombre + " " + dRestResultLogin.primer_apellido + " " + dRestResultLogin.segundo_apellido;
+                            Application.Current.Properties["IsLoggedIn"] = true;
+                            await Application.Current.SavePropertiesAsync();
+                            foreach (var tab in Shell.Current.FindByName<FlyoutItem>("seccionTribunal").Items) await tab.Navigation.PopToRootAsync(false);
+                            await Shell.Current.GoToAsync("///tribunale/expediente");
                         }
                         else
                         {
