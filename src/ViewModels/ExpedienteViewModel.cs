@@ -302,15 +302,15 @@ namespace Applicacion.ViewModels
                                 }
                             }
                     }
+
+                    if (juzgados.Count == 0)
+                    {
+                        await Application.Current.MainPage.DisplayAlert("Aviso", "No tiene gestiones autorizadas para la materia seleccionada.", "OK");
+                    }
                 }
                 else
                 {
                     await Application.Current.MainPage.DisplayAlert("Alerta", "Error en la consulta: " + posts.msg, "OK");
-                }
-
-                if (posts.status == "success" && juzgados.Count == 0)
-                {
-                    await Application.Current.MainPage.DisplayAlert("Aviso", "No tiene gestiones autorizadas para la materia seleccionada.", "OK");
                 }
             }
             catch (Exception ex)
